@@ -1,5 +1,4 @@
 using UnityEngine;
-using Google.ProtocolBuffers;
 
 public class AnimatedCard : MonoBehaviour
 {

@@ -749,7 +749,7 @@ public class InputHandler : MonoBehaviour {
         return (selectedGameObject != null);
     }
 
-    public void ActivateDrag(bool active) {
+    public void ActivateDrag(bool active = true) {
         // Repeated calls with the same state are ignored, so the drag distance is captured only on
         // the false-to-true change.
         if (active == isDragging) {

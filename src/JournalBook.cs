@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using OVR;
 
 /// <summary>
 /// Journal book whose pages are split into one group per PageCategory; the base Book pages list is

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using dalmero_helper;
 
 using UnityEngine.VR;
 

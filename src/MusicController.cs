@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using dalmero_helper;
 using UnityEngine.Audio;
 using System;
 

@@ -1,0 +1,155 @@
+// Stand-ins for the smaller Unity modules the scripts use: UnityEngine.UI (Text, Image, Graphic),
+// UnityEngine.EventSystems (ExecuteEvents calls an interface on each component that has it),
+// UnityEngine.Audio (mixers and snapshots keep their values), UnityEngine.VR, UnityEngine.Rendering
+// and UnityEngine.Events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public class BaseEventData { public BaseEventData(EventSystem system) { } }
+    public class PointerEventData : BaseEventData { public PointerEventData(EventSystem system) : base(system) { } }
+    public class EventSystem : UIBehaviour { public static EventSystem current; }
+    public class UIBehaviour : MonoBehaviour { }
+    public abstract class BaseInputModule : UIBehaviour { }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T>(T handler, BaseEventData eventData);
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null) return false;
+            var handlers = target.components.OfType<T>().Where(c => c is Behaviour ? ((Behaviour)(object)c).isActiveAndEnabled : ((Component)(object)c).IsAlive()).ToArray();
+            foreach (T h in handlers)
+            {
+                try
+                {
+                    functor(h, eventData);
+                }
+                catch (Exception e)
+                {
+                    Engine.Report(e);
+                }
+            }
+            return handlers.Length > 0;
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : EventSystems.UIBehaviour
+    {
+        public Color color = Color.white;
+        public Material material;
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
+        public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
+    }
+    public class MaskableGraphic : Graphic { }
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+    }
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1;
+        public void SetNativeSize() { }
+    }
+    public class RawImage : MaskableGraphic { public Texture texture; }
+    public class Toggle : EventSystems.UIBehaviour { public bool isOn; }
+    public class Button : EventSystems.UIBehaviour { }
+    public class CanvasGroup : Component { public float alpha = 1; }
+}
+
+namespace UnityEngine
+{
+    // Immediate-mode drawing: nothing is drawn.
+    public static class GL
+    {
+        public const int QUADS = 7;
+        public static void InvalidateState() { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Color(Color c) { }
+        public static void Begin(int mode) { }
+        public static void Vertex3(float x, float y, float z) { }
+        public static void End() { }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
+
+    public class AudioMixer : Object
+    {
+        internal Dictionary<string, float> values = new Dictionary<string, float>();
+        public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+        public bool SetFloat(string name, float value)
+        {
+            values[name] = value;
+            UnityHost.Media("mixer", null, name + " = " + value);
+            return true;
+        }
+        public AudioMixerSnapshot FindSnapshot(string name) { return new AudioMixerSnapshot { name = name, audioMixer = this }; }
+        public AudioMixerSnapshot current { get; internal set; }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        public AudioMixer audioMixer;
+        public void TransitionTo(float seconds)
+        {
+            if (audioMixer != null) audioMixer.current = this;
+            UnityHost.Media("snapshot", null, name + " over " + seconds + "s");
+        }
+    }
+}
+
+namespace UnityEngine.VR
+{
+    public static class VRSettings
+    {
+        public static float renderScale = 1;
+        public static bool enabled;
+        public static string loadedDeviceName { get { return ""; } }
+    }
+    public static class VRDevice
+    {
+        public static bool isPresent { get { return false; } }
+    }
+    public static class InputTracking
+    {
+        public static void Recenter() { UnityHost.Media("vr", null, "recenter"); }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum CameraEvent { BeforeImageEffects, AfterForwardOpaque, AfterEverything }
+    public class CommandBuffer
+    {
+        public string name;
+        public void Clear() { }
+        public void DrawRenderer(Renderer r, Material m) { }
+        public void Release() { }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public class UnityEvent
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction a) { calls.Add(a); }
+        public void RemoveListener(UnityAction a) { calls.Remove(a); }
+        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+    }
+}
