@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// A place to sit, reached through the TeleportArea whose seat it is. It holds where a book opens
+/// for the seated player and tells its targets (the table's CardGame, the chair) when the player
+/// has sat down and when they have stood up.
+/// </summary>
+public class Seat : MonoBehaviour
+{
+    // Where the journal or menu book opens while the player sits here.
+    public Transform bookTrans;
+
+    // Objects with ISeatMessageTarget components to tell.
+    public GameObject[] targets;
+
+    public void NotifySit()
+    {
+        if (targets == null)
+        {
+            return;
+        }
+
+        foreach (GameObject target in targets)
+        {
+            if (target != null)
+            {
+                ExecuteEvents.Execute<ISeatMessageTarget>(target, null, (x, y) => x.OnSit());
+            }
+        }
+    }
+
+    public void NotifyStand()
+    {
+        if (targets == null)
+        {
+            return;
+        }
+
+        foreach (GameObject target in targets)
+        {
+            if (target != null)
+            {
+                ExecuteEvents.Execute<ISeatMessageTarget>(target, null, (x, y) => x.OnStand());
+            }
+        }
+    }
+}
