@@ -34,6 +34,11 @@ public class MasterInputController : MonoBehaviour {
 
   }
 
+  void Update()
+  {
+    InputUpdate();
+  }
+
   /// <summary>
   /// Must run once per frame, before any button polls, for the Daydream click timing to work.
   /// </summary>
