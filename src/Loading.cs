@@ -16,6 +16,9 @@ public class Loading : MonoBehaviour {
 		// Tells MainSceneLoading in the next scene that this loading flow ran, so it does not run
 		// its own intro.
 		OculusModeController.StartInMainScene = false;
+
+		// The clue list is read by the journal, the book cameras and the tables from here on.
+		ClueManager.Initialize();
 	}
 
 	void Start () 

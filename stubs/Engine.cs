@@ -365,7 +365,7 @@ namespace UnityEngine
             if (parent != null) copy.transform.SetParent(parent, false);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-            Wake(made);
+            if (building == 0) Wake(made);
             return (Object)map[original];
         }
 
@@ -413,7 +413,6 @@ namespace UnityEngine
         {
             object mapped;
             if (v is Object) return map.TryGetValue(v, out mapped) ? mapped : v;
-            if (v is Material) return v;
             var arr = v as Array;
             if (arr != null)
             {

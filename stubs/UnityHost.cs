@@ -106,10 +106,14 @@ public static class UnityHost
 
     internal static void TouchPlayer() { Physics.Step(); }
 
-    // Forgets every object, input and pending load (tests start from nothing).
+    // Destroys every object and forgets input and pending loads, as when the game quits (tests
+    // start from nothing).
     public static void Reset()
     {
-        foreach (GameObject g in Engine.AllObjects()) g.destroyed = true;
+        foreach (GameObject g in Engine.AllObjects())
+        {
+            if (g.transform.parent == null) Engine.DestroyNow(g);
+        }
         Engine.Clear();
         Physics.Clear();
         Application.loading.Clear();

@@ -132,12 +132,30 @@ namespace UnityEngine
 
         internal Component AddComponentRaw(Type t, bool awake)
         {
+            if (t == typeof(RectTransform) && !(ownTransform is RectTransform)) return ReplaceTransform();
             var c = (Component)Activator.CreateInstance(t, true);
             c.owner = this;
             components.Add(c);
             if (awake) Engine.ComponentAdded(c);
             return c;
         }
+        // A UI object's RectTransform takes the place of its Transform.
+        Component ReplaceTransform()
+        {
+            Transform old = ownTransform;
+            var rect = new RectTransform { owner = this };
+            rect.localPosition = old.localPosition;
+            rect.localRotation = old.localRotation;
+            rect.localScale = old.localScale;
+            rect.children = old.children;
+            foreach (Transform child in rect.children) child.parentTransform = rect;
+            rect.parentTransform = old.parentTransform;
+            if (old.parentTransform != null) old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = rect;
+            components[components.IndexOf(old)] = rect;
+            ownTransform = rect;
+            return rect;
+        }
+
         public Component AddComponent(Type t) { return AddComponentRaw(t, true); }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
