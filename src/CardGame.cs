@@ -165,6 +165,11 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         SpawnUI();
 
+        if (UseTutorial) {
+            tutorial = new CardGameTutorial();
+            tutorial.Setup(this, "Tutorial/Klondike");
+        }
+
         HighlightSound = GameObject.Find("HighlightSound").GetComponent<AudioSource>();
         MoveSound = GameObject.Find("MoveSound").GetComponent<AudioSource>();
         SelectSound = GameObject.Find("SelectSound").GetComponent<AudioSource>();
@@ -706,7 +711,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
 
         wasteSize = PlayerData.DrawSize;
-        if (gameType == GameType.Klondike && PlayerData.Winnable() && winnableHands != null && winnableHands.Count > 0) {
+        if (UseTutorial) {
+            tutorial.SetupDeck(deck);
+        } else if (gameType == GameType.Klondike && PlayerData.Winnable() && winnableHands != null && winnableHands.Count > 0) {
             int index = UnityEngine.Random.Range(0, winnableHands.Count);
             if (reuseSeed) {
                 index = lastUsedGameIndex;

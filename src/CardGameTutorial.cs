@@ -172,7 +172,26 @@ public class CardGameTutorial {
 		}
 	}
 
+	/// <summary>
+	/// Shows the scripted move that the selected cards can make: its text on the label, and its
+	/// source stack highlighted, or its target stack with target set.
+	/// </summary>
 	public void ShowTutorialStep(bool target = false) {
+		List<Card> selected = cardGame.GetSelectedCard();
+		if (selected == null || selected.Count == 0) {
+			return;
+		}
+		foreach (CardGameMove move in moves) {
+			if (move.source == selected[0].GetCardStack() && move.target.CanAddCard(selected)) {
+				ui.ShowTutorialLabel(Localization.Get(move.text));
+				if (target) {
+					move.target.TutorialHighlight();
+				} else {
+					move.source.TutorialHighlight();
+				}
+				return;
+			}
+		}
 	}
 
 	public void StartTutorial() {

@@ -69,6 +69,8 @@ public class CurtainManager : MonoBehaviour {
             windStop.TransitionTo(7);
             windAudible = false;
         }
+        // The curtains' rings and loop sound while the wind can be heard.
+        CurtainSound.soundPlaying = windAudible;
 
         // This works out to windTurbulence itself: the min terms cancel, so nValue only adds
         // floating-point error. If maxTurbulence equals minTurbulence it divides zero by zero and

@@ -35,6 +35,8 @@ public class CurtainPlayerDraft : MonoBehaviour {
 
 		CheckFirstCurtain ();
 		CheckSecondCurtain ();
+		// The curtains' loop swells while the player's draft moves them.
+		CurtainSound.playerMoving = curtains [0].playerInfluence != Vector3.zero || curtains [1].playerInfluence != Vector3.zero;
 
 	}
 

@@ -52,9 +52,12 @@ public class GameUI : MonoBehaviour {
 	}
 
 	public void SetAutoMoveActive(bool active) {
+		autoMoveButton.SetActive(active);
 	}
 
 	public void ShowTutorialLabel(string text) {
+		tutorialLabel.text = text;
+		tutorialLabel.transform.parent.gameObject.SetActive(true);
 	}
 
 	public void ClearTutorialLabel() {

@@ -23,6 +23,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         internal static int building;
+        internal static bool quitting;
         internal static readonly List<Exception> errors = new List<Exception>();
 
         public static void Register(GameObject g) { objects.Add(g); }
@@ -84,6 +85,8 @@ namespace UnityEngine
 
         public static void Report(Exception e)
         {
+            // What fails while everything is torn down at quit is not the game's play.
+            if (quitting) return;
             errors.Add(e);
             Console.WriteLine(e.GetType().Name + ": " + e.Message);
             if (UnityHost.ShowStackTraces) Console.WriteLine(e.StackTrace);
@@ -172,7 +175,13 @@ namespace UnityEngine
         {
             foreach (Behaviour b in Behaviours())
             {
-                if (!b.started && b.Runs) { b.started = true; Call(b, "Start"); }
+                if (!b.started && b.Runs)
+                {
+                    b.started = true;
+                    // A Start that yields runs as a coroutine.
+                    var routine = Invoke(b, "Start", null) as IEnumerator;
+                    if (routine != null) StartCoroutine((MonoBehaviour)b, routine, null);
+                }
             }
             UnityHost.TouchPlayer();
             foreach (Behaviour b in Behaviours()) if (b.started && b.Runs) Call(b, "FixedUpdate");

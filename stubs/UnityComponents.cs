@@ -356,7 +356,7 @@ namespace UnityEngine
                     now.Add(pair);
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!touching.Contains(pair)) Send(a, b, trigger ? "OnTriggerEnter" : "OnCollisionEnter");
-                    else if (trigger) Send(a, b, "OnTriggerStay");
+                    else Send(a, b, trigger ? "OnTriggerStay" : "OnCollisionStay");
                 }
             }
             foreach (var pair in touching.Where(p => !now.Contains(p)).ToArray())
@@ -520,6 +520,9 @@ namespace UnityEngine
             }
         }
 
+        // Enabling enters the default state: its events are registered under "".
+        void OnEnable() { Fire(""); }
+
         void Fire(string key)
         {
             foreach (AnimationEvent e in events.Where(e => e.trigger == key))
@@ -551,9 +554,10 @@ namespace UnityEngine
         public void Play(string s, int layer) { Play(s, layer, 0); }
         public void Play(string s, int layer, float normalizedTime)
         {
+            // A state played again from a point in it (a scrub) is not logged again.
+            if (state != s || normalizedTime == 0) UnityHost.Media("animator", gameObject, "play " + s);
             state = s;
-            stateStart = Time.time;
-            UnityHost.Media("animator", gameObject, "play " + s);
+            stateStart = Time.time - normalizedTime * stateLength;
             Fire(s);
         }
         public void Rebind() { }

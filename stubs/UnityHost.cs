@@ -66,7 +66,8 @@ public static class UnityHost
     public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 
     // Fires the animator's event (SendMessage of method) delay seconds after the trigger or
-    // state is set; with state, the animator reports that state for delay seconds.
+    // state is set; with state, the animator reports that state for delay seconds. The trigger ""
+    // is the default state, which the animator enters each time it is enabled.
     public static void AddAnimationEvent(Animator animator, string trigger, float delay, string method, string state = null)
     {
         animator.events.Add(new UnityEngine.AnimationEvent { trigger = trigger, delay = delay, method = method, state = state });
@@ -110,10 +111,12 @@ public static class UnityHost
     // start from nothing).
     public static void Reset()
     {
+        Engine.quitting = true;
         foreach (GameObject g in Engine.AllObjects())
         {
             if (g.transform.parent == null) Engine.DestroyNow(g);
         }
+        Engine.quitting = false;
         Engine.Clear();
         Physics.Clear();
         Application.loading.Clear();
@@ -123,6 +126,8 @@ public static class UnityHost
         Input.axes.Clear();
         nextHeld.Clear();
         ControllerState = GvrConnectionState.Connected;
+        Time.time = 0;
+        Time.levelLoadTime = 0;
         PlayerPrefs.Reload();
     }
 }

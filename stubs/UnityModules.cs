@@ -106,6 +106,8 @@ namespace UnityEngine.Audio
         public AudioMixer audioMixer;
         public void TransitionTo(float seconds)
         {
+            // Going again to the snapshot the mixer is at changes nothing.
+            if (audioMixer != null && audioMixer.current == this) return;
             if (audioMixer != null) audioMixer.current = this;
             UnityHost.Media("snapshot", null, name + " over " + seconds + "s");
         }

@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class HouseTests
+{
+    // Into the house with the same random draws each run: the same deals, winds and candles.
+    static void IntoTheHouse()
+    {
+        UnityEngine.Random.seed = 2;
+        Play.IntoMainScene();
+    }
+
+    // What the game plays while the commands run: sounds, animator calls and mixer snapshots.
+    static string Heard(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        var heard = new StringWriter();
+        Console.SetOut(heard);
+        UnityHost.LogMedia = true;
+        try
+        {
+            Play.Run(commands);
+        }
+        finally
+        {
+            UnityHost.LogMedia = false;
+            Console.SetOut(console);
+        }
+        return heard.ToString();
+    }
+
+    [Fact]
+    public void AMilestoneMovePlaysItsGhostScene()
+    {
+        IntoTheHouse();
+        Assert.Contains("Pile1: 9c qc kh 6c qd ah", Play.Run("aim FreeCell/TeleportArea", "click", "wait 8", "show"));
+
+        string shown = Play.Run("aim FreeCell/ah", "hold click", "wait 0.1", "aim FreeCell/Foundation0", "wait 0.1", "release click", "wait 3", "show");
+
+        Assert.Contains("Cutscene 16 Dealer: playing, alpha 0.40", shown);
+        Assert.DoesNotContain("Cutscene 16", Play.Run("wait 8", "show"));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void ComingNearPlaysAGhostSceneUntilThePlayerLeaves()
+    {
+        IntoTheHouse();
+        Assert.Contains("Cutscene 5 PacingWoman: playing", Play.Run("aim Nursery", "click", "wait 4", "show"));
+        float turned = GameObject.Find("Woman").transform.eulerAngles.y;
+        Play.Run("wait 1");
+        Assert.NotEqual(turned, GameObject.Find("Woman").transform.eulerAngles.y);
+
+        Assert.Contains("Cutscene 5 PacingWoman: fading out", Play.Run("aim Parlour", "click", "wait 1", "show"));
+        Assert.Contains("Cutscene 5 PacingWoman: gone, waiting to play again", Play.Run("wait 3", "show"));
+        Assert.DoesNotContain("Cutscene 5", Play.Run("wait 5", "show"));
+    }
+
+    [Fact]
+    public void WalkingOntoTheRugSwitchesTheFootstepsAndOffItBackToWood()
+    {
+        IntoTheHouse();
+        string steps = Heard("hold s", "wait 1.5");
+        Assert.Contains("Footsteps: rug", Play.Run("show"));
+        Assert.Contains("[audio] Footsteps: one-shot RugStep", steps);
+
+        Assert.Contains("Footsteps: wood", Play.Run("wait 2", "release s", "show"));
+    }
+
+    [Fact]
+    public void SelectingThePlaqueShowsItsPopupAndReturnClosesIt()
+    {
+        IntoTheHouse();
+        Play.Run("aim Parlour", "click", "wait 3");
+
+        Assert.Contains("Popup: The piano was the lady's", Play.Run("aim Plaque", "click", "wait 1", "show"));
+        Assert.Contains("Popup closing: The piano", Play.Run("key Return", "show"));
+        Assert.DoesNotContain("Popup", Play.Run("wait 1", "show"));
+        Assert.Null(GameObject.Find("InfoPopup(Clone)"));
+    }
+
+    [Fact]
+    public void PopupsAlsoShowOnApproachAndOnLookingAtThem()
+    {
+        IntoTheHouse();
+        Assert.Contains("Popup: A note pinned by the door", Play.Run("aim Hall", "click", "wait 3", "show"));
+        Play.Run("key Return", "wait 1", "aim Parlour", "click", "wait 3");
+
+        Assert.Contains("Popup: The lady of the house", Play.Run("aim Portrait", "show"));
+    }
+
+    [Fact]
+    public void TheWarningFadesInWhileTheControllerIsDisconnectedAndOutOnceItIsBack()
+    {
+        IntoTheHouse();
+        Assert.DoesNotContain("Controller disconnected", Play.Run("controller off", "wait 1", "show"));
+        Assert.Contains("Controller disconnected warning", Play.Run("wait 3", "show"));
+        Assert.DoesNotContain("Controller disconnected", Play.Run("controller on", "wait 3", "show"));
+    }
+
+    [Fact]
+    public void LookingFarToTheSideTurnsTheBodyAfterTheHead()
+    {
+        IntoTheHouse();
+        OculusModeController.activeCamera.transform.localRotation = Quaternion.Euler(0, 40, 0);
+
+        Assert.Contains("Head turned 40°, body turning", Play.Run("wait 1", "show"));
+        Assert.InRange(Play.Player.transform.eulerAngles.y, 50f, 70f);
+    }
+
+    [Fact]
+    public void TheMainThemePlaysAfterLoadingAndTheNextTrackFollowsIt()
+    {
+        IntoTheHouse();
+        Assert.Contains("Music: MainTheme, mix Calm", Play.Run("show"));
+
+        AudioSource main = UnityEngine.Object.FindObjectOfType<MusicController>().mainSource;
+        main.time = main.clip.length - 0.1f;
+        Assert.Contains("Music: HouseTheme", Play.Run("wait 1", "show"));
+    }
+
+    [Fact]
+    public void SittingAddsTheCardRoomMusicLayerAndTheNKeyBringsBackTheMainTheme()
+    {
+        IntoTheHouse();
+        Assert.Contains("mix CardsLayer", Play.Run("aim Yukon/TeleportArea", "click", "wait 5", "show"));
+        Assert.Contains("mix MusicRegular", Play.Run("key Space", "wait 3", "show"));
+        Assert.Contains("mix Calm", Play.Run("key N", "show"));
+    }
+
+    [Fact]
+    public void TheCurtainsRattleWhileTheWindIsHeardAndTheirLoopSwellsAsThePlayerWalksBy()
+    {
+        IntoTheHouse();
+        Assert.Contains("Wind: blowing", Play.Run("show"));
+        Assert.Contains("CurtainSound (CurtainRings", Play.Run("show"));
+
+        Assert.Contains("[snapshot] : CurtainLoopOn", Heard("hold s", "wait 1", "release s"));
+    }
+
+    [Fact]
+    public void TheRavenFliesOffWhenThePlayerComesNearAndItsFlightBlowsOutACandle()
+    {
+        IntoTheHouse();
+        string heard = Heard("aim Hall", "click", "wait 3");
+
+        Assert.Contains("Raven: in the conservatory", Play.Run("show"));
+        Assert.Contains("[audio] Candelabra: one-shot Extinguish", heard);
+    }
+
+    [Fact]
+    public void OpeningTheDrawerLiftsTheInkwellAndClosingItSetsItDown()
+    {
+        IntoTheHouse();
+        Play.Run("aim Parlour", "click", "wait 3");
+
+        Assert.Contains("[audio] PickupSound: one-shot InkwellLift", Heard("aim Drawer", "click", "wait 1"));
+        Assert.Contains("Desk drawer: open", Play.Run("show"));
+        Assert.Contains("[audio] CollideSound: one-shot InkwellSetDown", Heard("click", "wait 1"));
+    }
+}

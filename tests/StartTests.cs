@@ -1,0 +1,29 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void TurningTheIntroPagesReachesTheHouseWithThePlayerAtTheStart()
+    {
+        Play.Begin();
+        string shown = Play.Run("wait 7", "show");
+        Assert.Contains("Book IntroBook, page 1 of 4", shown);
+        Assert.Equal(Scenes.Loading, UnityHost.LoadedScene);
+
+        shown = Play.Run("click", "wait 2", "click", "wait 2", "click", "wait 2", "click", "wait 14", "show");
+
+        Assert.Equal(Scenes.Main, UnityHost.LoadedScene);
+        Assert.Contains("Player: standing at StartArea", shown);
+        Assert.True(Play.Player.IsStanding());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void AWrongCommandIsReportedAndTheRunGoesOn()
+    {
+        Play.Begin();
+        Assert.Contains("Unknown command: jump", Play.Run("jump", "wait 1"));
+        Assert.Contains("Screen:", Play.Run("show"));
+    }
+}

@@ -1,0 +1,338 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The card tables: each game played with the Daydream laser from the start, then the rules of
+/// each kind of stack on the tables as the example builds them.
+/// </summary>
+public class TableTests
+{
+    // A winning play of the first deal of WinnableKlondike3 drawing one card, after the ace of
+    // spades has gone up: card>stack moves (t pile, f any foundation that takes it), d draws.
+    const string KlondikeLine1 = "4c>t3 3c>t4 4d>t5 2d>t5 ac>f 5c>t2 qs>t6 jd>t6 th>t4 kh>t0 5h>t6 js>t1 6c>t5 d d d d 2c>f "
+        + "d d ah>f 2h>f d d 9c>t4 8d>t4 d d ts>t0 9h>t0 8s>t0 7d>t0 2s>f d d d ad>f 2d>f 3c>f 4c>f 4s>t0 d 3s>f 4s>f 5s>f "
+        + "d 8c>t6 d 7s>t4 6h>t4 9d>t2 3h>f 4h>f 5h>f kc>t3 qh>t3 ks>t1 3d>f 4d>f 5c>f 6c>f 6h>f 7c>f 8c>f d td>t3 d qd>t1 "
+        + "jc>t1 d 9s>t3 8d>t3 9c>f d 6d>t3 d 7h>f d d kd>t4 d 8h>f 8s>t2 9h>f th>f 9d>t0 tc>f jc>f d 5d>f 6d>f 7d>f d 6s>f "
+        + "7s>f 8s>f 8d>f 9d>f 9s>f ts>f td>f jd>f qd>f js>f qs>f kd>f ks>f d qc>f d jh>f qh>f kh>f kc>f";
+
+    [Fact]
+    public void KlondikeDealsMovesRefusesDrawsUndoesAndWinsAWinnableLine()
+    {
+        CardGame game = Sit("Klondike");
+        for (int i = 0; i < 30 && Top(game.piles[0]) != "th"; i++)
+        {
+            Play.Run("aim Klondike/NewGame", "click", "wait 5");
+        }
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, game.piles.Select(p => p.CardCount()));
+        Assert.Equal("qs", Top(game.waste));
+        Assert.Equal(23, game.deck.GetContainedCardsRemaining());
+
+        Card ace = Find(game, "as");
+        Drag("Klondike", ace, "Foundation0");
+        Assert.IsType<Foundation>(ace.GetCardStack());
+        Assert.Equal(15, game.GetScore());
+
+        Drag("Klondike", Find(game, "th"), "Pile6");
+        Assert.Equal("th", Top(game.piles[0]));
+
+        Play.Run("aim Klondike/Deck", "click", "wait 1.5");
+        Assert.Equal("8h", Top(game.waste));
+        Assert.Equal(22, game.deck.GetContainedCardsRemaining());
+        Play.Run("aim Klondike/Undo", "click", "wait 1.5");
+        Assert.Equal("qs", Top(game.waste));
+        Assert.Equal(23, game.deck.GetContainedCardsRemaining());
+
+        foreach (string step in KlondikeLine1.Split(' '))
+        {
+            if (game.deck.GetCardsRemaining() == 0 && game.waste.CardCount() == 0 && game.piles.All(p => p.IsCompete()))
+            {
+                break;
+            }
+            if (step == "d")
+            {
+                game.deck.Select();
+            }
+            else
+            {
+                Card card = Find(game, step.Substring(0, 2));
+                List<Card> run = card.GetCardStack().CanRemoveCard(card);
+                CardStack to = step[3] == 'f' ? game.foundations.First(f => f.CanAddCard(run)) : game.piles[step[4] - '0'];
+                game.SetSelectedCard(run);
+                game.UpdateTargets();
+                game.SelectCardStack(to);
+                Assert.Same(to, card.GetCardStack());
+            }
+            Play.Run("wait 1");
+        }
+        Play.Run("wait 12");
+
+        Assert.Equal(1, PlayerData.GetTableStats(0).gamesWon);
+        Assert.True(PlayerData.OnBoardingCompleted);
+        Assert.Single(PlayerData.GetUnlockedClues());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void YukonDealsItsPilesFaceUpAndMovesALegalRun()
+    {
+        CardGame game = Sit("Yukon");
+        Assert.Equal(new[] { 1, 6, 7, 8, 9, 10, 11 }, game.piles.Select(p => p.CardCount()));
+        Assert.Equal(new[] { 1, 5, 5, 5, 5, 5, 5 }, game.piles.Select(p => p.GetCards().Count(c => c.IsFaceUp())));
+        MovesALegalCardAndRefusesAStuckOne("Yukon", game);
+    }
+
+    [Fact]
+    public void SpiderStartsWithTwoAcesAndTwoKingsUpAndMovesALegalCard()
+    {
+        CardGame game = Sit("Spider");
+        Assert.Equal("aakk", string.Concat(game.foundations.Select(f => Top(f)[0])));
+        Assert.Equal(game.foundations[0].GetTopCard().GetColor(), game.foundations[1].GetTopCard().GetColor());
+        Assert.NotEqual(game.foundations[0].GetTopCard().GetColor(), game.foundations[2].GetTopCard().GetColor());
+        Assert.All(game.piles, p => Assert.Equal(6, p.CardCount()));
+        MovesALegalCardAndRefusesAStuckOne("Spider", game);
+    }
+
+    [Fact]
+    public void FreeCellDealsAllCardsUpMovesOneToACellAndTakesBackADragAwayFromItsTargets()
+    {
+        CardGame game = Sit("FreeCell");
+        Assert.Equal(new[] { 6, 6, 6, 6, 7, 7, 7, 7 }, game.piles.Select(p => p.CardCount()));
+        Assert.All(game.piles, p => Assert.All(p.GetCards(), c => Assert.True(c.IsFaceUp())));
+
+        // Dragged to the right, away from the cells and the piles it could go on, it comes back.
+        Card card = game.piles[7].GetTopCard();
+        Assert.DoesNotContain(Targets(game, card), s => s is Foundation);
+        Drag("FreeCell", card, "Undo");
+        Assert.Same(game.piles[7], card.GetCardStack());
+
+        Drag("FreeCell", card, "Cell0");
+        Assert.Same(game.cells[0], card.GetCardStack());
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
+    public void TheTutorialTableDealsItsDeckAndPromptsOnItsLabel()
+    {
+        CardGame game = Sit("Tutorial");
+        Assert.Equal("as 8h 9c kd th", string.Join(" ", game.piles.Take(5).Select(p => Top(p))));
+        Assert.Contains("label: Move the highlighted card stack with the arrow keys or select one with the mouse.", Play.Run("show"));
+
+        Play.Run("aim Tutorial/8h", "hold click", "wait 0.1");
+        Assert.Contains("label: Move the eight of hearts onto the nine of clubs.", Play.Run("show"));
+        Play.Run("aim Tutorial/Pile2", "wait 0.1", "release click", "wait 1.5");
+        Assert.Equal("8h", Top(game.piles[2]));
+        Assert.Contains("label: You can also move whole stacks of cards.", Play.Run("show"));
+    }
+
+    [Fact]
+    public void PilesBuildDownInAlternatingColoursFromAKingAndGiveUpFaceUpRuns()
+    {
+        CardGame klondike = Bare("Klondike");
+        Pile pile = klondike.piles[0];
+        Assert.True(pile.CanAddCard(Cards(klondike, "kh")));
+        Assert.False(pile.CanAddCard(Cards(klondike, "qh")));
+        pile.AddCard(Find(klondike, "7c", false));
+        pile.AddCard(Find(klondike, "9s"));
+        Assert.True(pile.CanAddCard(Cards(klondike, "8h", "7s")));
+        Assert.False(pile.CanAddCard(Cards(klondike, "8c")));
+        Assert.False(pile.CanAddCard(Cards(klondike, "7h")));
+        Assert.Null(pile.CanRemoveCard(Find(klondike, "7c", false)));
+        Assert.Equal(Cards(klondike, "9s"), pile.CanRemoveCard(Find(klondike, "9s")));
+        klondike.piles[1].AddCard(Find(klondike, "2d"));
+        Assert.False(klondike.piles[1].CanAddCard(Cards(klondike, "ac")));
+
+        CardGame yukon = Bare("Yukon");
+        yukon.piles[1].AddCard(Find(yukon, "2d"));
+        Assert.True(yukon.piles[1].CanAddCard(Cards(yukon, "ac")));
+
+        CardGame freeCell = Bare("FreeCell");
+        Assert.True(freeCell.piles[0].CanAddCard(Cards(freeCell, "5d")));
+        freeCell.piles[1].AddCard(Find(freeCell, "9s"));
+        freeCell.piles[1].AddCard(Find(freeCell, "8h"));
+        freeCell.piles[1].AddCard(Find(freeCell, "6c"));
+        Assert.Null(freeCell.piles[1].CanRemoveCard(Find(freeCell, "8h")));
+        Assert.Equal(Cards(freeCell, "6c"), freeCell.piles[1].CanRemoveCard(Find(freeCell, "6c")));
+    }
+
+    [Fact]
+    public void FoundationsTakeOneCardUpFromAnAceInOneSuitAndSpiderOnesAlsoDownFromTheirPiles()
+    {
+        CardGame klondike = Bare("Klondike");
+        Foundation foundation = klondike.foundations[0];
+        Assert.False(foundation.CanAddCard(Cards(klondike, "2h")));
+        Assert.True(foundation.CanAddCard(Cards(klondike, "ah")));
+        foundation.AddCard(Find(klondike, "ah", false));
+        Assert.True(foundation.GetTopCard().IsFaceUp());
+        Assert.True(foundation.CanAddCard(Cards(klondike, "2h")));
+        Assert.False(foundation.CanAddCard(Cards(klondike, "2d")));
+        Assert.False(foundation.CanAddCard(Cards(klondike, "3h")));
+        Assert.False(foundation.CanAddCard(Cards(klondike, "2h", "ac")));
+
+        CardGame spider = Bare("Spider");
+        spider.foundations[2].AddCard(Find(spider, "kd"));
+        spider.piles[4].AddCard(Find(spider, "qd"));
+        spider.piles[5].AddCard(Find(spider, "qh"));
+        Assert.True(spider.foundations[2].CanAddCard(Cards(spider, "qd")));
+        Assert.False(spider.foundations[2].CanAddCard(Cards(spider, "qh")));
+        spider.piles[4].RemoveCard(Find(spider, "qd"));
+        spider.piles[0].AddCard(Find(spider, "qd"));
+        Assert.False(spider.foundations[2].CanAddCard(Cards(spider, "qd")));
+        spider.foundations[0].AddCard(Find(spider, "as"));
+        spider.piles[1].AddCard(Find(spider, "2s"));
+        Assert.True(spider.foundations[0].CanAddCard(Cards(spider, "2s")));
+    }
+
+    [Fact]
+    public void CellsHoldOneCard()
+    {
+        CardGame game = Bare("FreeCell");
+        Cell cell = game.cells[0];
+        Assert.False(cell.CanAddCard(Cards(game, "9s", "8h")));
+        Assert.True(cell.CanAddCard(Cards(game, "8h")));
+        cell.AddCard(Find(game, "8h"));
+        Assert.False(cell.CanAddCard(Cards(game, "3c")));
+        Assert.Equal(Cards(game, "8h"), cell.GetLargestStack());
+    }
+
+    [Fact]
+    public void SpiderPilesTakeOneUpOrDownInAnySuitWrappingKingAndAceButNotWhenEmpty()
+    {
+        CardGame game = Bare("Spider");
+        Pile pile = game.piles[0];
+        Assert.False(pile.CanAddCard(Cards(game, "5c")));
+        pile.AddCard(Find(game, "kc"));
+        pile.AddCard(Find(game, "6h"));
+        Assert.True(pile.CanAddCard(Cards(game, "5c")));
+        Assert.True(pile.CanAddCard(Cards(game, "7h")));
+        Assert.False(pile.CanAddCard(Cards(game, "8h")));
+        Assert.Null(pile.CanRemoveCard(Find(game, "kc")));
+        pile.RemoveCard(Find(game, "6h"));
+        Assert.True(pile.CanAddCard(Cards(game, "ah")));
+        Assert.True(pile.CanAddCard(Cards(game, "qd")));
+    }
+
+    [Fact]
+    public void TheWasteTakesNothingAndGivesOnlyItsTopCard()
+    {
+        CardGame game = Bare("Klondike");
+        Waste waste = game.waste;
+        waste.AddCard(Find(game, "3d", false));
+        waste.AddCard(Find(game, "9c", false));
+        Assert.True(waste.GetTopCard().IsFaceUp());
+        Assert.False(waste.CanAddCard(Cards(game, "8h")));
+        Assert.Null(waste.CanRemoveCard(Find(game, "3d")));
+        Assert.Equal(Cards(game, "9c"), waste.CanRemoveCard(Find(game, "9c")));
+    }
+
+    [Fact]
+    public void FreeCellMovesARunOnlyAsLongAsItsFreeCellsAndEmptyPilesAllow()
+    {
+        CardGame game = Bare("FreeCell");
+        string[] tops = { "qh", "4c", "2d", "9d", "3s", "5h", "7c" };
+        for (int i = 0; i < tops.Length; i++)
+        {
+            game.piles[i].AddCard(Find(game, tops[i]));
+        }
+        foreach (string code in new[] { "8s", "7d", "6s" })
+        {
+            game.piles[7].AddCard(Find(game, code));
+        }
+        List<Card> run = game.piles[7].CanRemoveCard(Find(game, "8s"));
+        Assert.Equal(3, run.Count);
+        game.cells[0].AddCard(Find(game, "as"));
+        game.cells[1].AddCard(Find(game, "ks"));
+        game.cells[2].AddCard(Find(game, "kd"));
+        Assert.False(game.CheckTargets(run));
+        game.piles[0].RemoveCard(Find(game, "qh"));
+        Assert.True(game.CheckTargets(run));
+        game.piles[0].AddCard(Find(game, "qh"));
+        Assert.False(game.CheckTargets(run));
+        game.cells[1].RemoveCard(Find(game, "ks"));
+        Assert.True(game.CheckTargets(run));
+    }
+
+    [Fact]
+    public void DeckGenerateFromALinePutsTheCardsInItsOrder()
+    {
+        CardGame game = Bare("Klondike");
+        string line = "th qh tc 8d jc 7c 3d 4c 6h js jd kc ks 3c 5h ac 4h 3h as 2d 2s 9d 4d 7d 4s 5c 6c kh qs 8h 5d 6s 2c 2h ah 8s "
+            + "9c 9h ts qc 5s ad 3s 8c 7s td qd 9s 6d 7h jh kd";
+        game.deck.Generate(line);
+        Assert.Equal(line, string.Join(" ", game.deck.GetContainedCards().Select(Tables.Code)));
+    }
+
+    // Into the house and seated at the table, the deal laid out.
+    static CardGame Sit(string table)
+    {
+        Play.IntoMainScene();
+        Random.seed = 5;
+        Play.Run("aim " + table + "/FakeDeck", "click", "wait 6");
+        Assert.True(Play.Player.IsSitting());
+        return GameObject.Find(table).GetComponent<CardGame>();
+    }
+
+    // The tables alone, their cards made but not dealt, for the rules of their stacks.
+    static CardGame Bare(string table)
+    {
+        UnityHost.Reset();
+        Tables.RegisterPrefabs();
+        UnityHost.RegisterScene("Tables", () => Tables.Build());
+        UnityHost.LoadScene("Tables");
+        CardGame game = GameObject.Find(table).GetComponent<CardGame>();
+        game.deck.Generate(1, game);
+        return game;
+    }
+
+    // As a player does it: point at the card, hold the click, point at the stack and let go.
+    static void Drag(string table, Card card, string to)
+    {
+        Play.Run("aim " + table + "/" + Tables.Code(card), "hold click", "wait 0.1", "aim " + table + "/" + to, "wait 0.1", "release click", "wait 1.5");
+    }
+
+    // The top card of a pile that can go somewhere lands there; one whose pile has nothing to
+    // move stays where it is.
+    static void MovesALegalCardAndRefusesAStuckOne(string table, CardGame game)
+    {
+        Card stuck = game.piles.Where(p => p.GetCards().All(c => !c.IsFaceUp() || Targets(game, c).Count == 0))
+            .Select(p => p.GetTopCard()).First();
+        CardStack home = stuck.GetCardStack();
+        Drag(table, stuck, game.piles.First(p => p != home).name);
+        Assert.Same(home, stuck.GetCardStack());
+
+        Card card = game.piles.Select(p => p.GetTopCard()).First(c => Targets(game, c).Count > 0);
+        List<CardStack> targets = Targets(game, card);
+        System.IO.File.WriteAllText("/tmp/dbg-" + table + ".txt", Tables.Code(card) + " -> " + string.Join(",", targets.Select(t => t.name)) + "\n" + Play.Run("show", "aim " + table + "/" + Tables.Code(card), "show", "hold click", "wait 0.1", "aim " + table + "/" + targets[0].name, "wait 0.1", "show"));
+        Drag(table, card, targets[0].name);
+        Assert.Contains(card.GetCardStack(), targets);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    static List<CardStack> Targets(CardGame game, Card card)
+    {
+        List<Card> run = card.GetCardStack().CanRemoveCard(card);
+        return game.piles.Cast<CardStack>().Concat(game.foundations).Concat(game.cells)
+            .Where(s => run != null && s != card.GetCardStack() && s.CanAddCard(run)).ToList();
+    }
+
+    static Card Find(CardGame game, string code, bool faceUp = true)
+    {
+        Card card = game.deck.GetCards().First(c => Tables.Code(c) == code);
+        if (card.IsFaceUp() != faceUp)
+        {
+            card.Flip();
+        }
+        return card;
+    }
+
+    static List<Card> Cards(CardGame game, params string[] codes)
+    {
+        return codes.Select(code => Find(game, code)).ToList();
+    }
+
+    static string Top(CardStack stack)
+    {
+        return stack.CardCount() == 0 ? "--" : Tables.Code(stack.GetTopCard());
+    }
+}
