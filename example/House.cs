@@ -485,6 +485,8 @@ public static class House
 
     // ---- what the player sees and hears ----
 
+    // What the player brought about; with the log on, also the house's own stirring: what sounds,
+    // the candles, the wind, the raven and the moving things.
     public static void Show(TextWriter o)
     {
         CutsceneController scenes = Object.FindObjectOfType<CutsceneController>();
@@ -515,16 +517,11 @@ public static class House
             }
         }
         ShowMusic(o);
-        GameObject house = GameObject.Find("House");
-        if (house != null)
+        ShowTouched(o);
+        if (UnityHost.LogMedia)
         {
-            var playing = house.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).Select(Sound).ToArray();
-            if (playing.Length > 0)
-            {
-                o.WriteLine("Sounds: " + string.Join(", ", playing));
-            }
+            ShowAmbience(o);
         }
-        ShowAmbience(o);
     }
 
     static void ShowScene(TextWriter o, int index, Cutscene scene)
@@ -561,38 +558,14 @@ public static class House
         o.WriteLine("Music: " + (track != null ? track.clip.name : "silent") + (mix != null ? ", mix " + mix.name : ""));
     }
 
-    static string Sound(AudioSource s)
+    // What the player's looks, touches and steps have changed.
+    static void ShowTouched(TextWriter o)
     {
-        string clip = s.clip.name != s.name ? s.clip.name : "";
-        string volume = s.volume < 0.99f ? "volume " + s.volume.ToString("0.0") : "";
-        string more = string.Join(", ", new[] { clip, volume }.Where(x => x != ""));
-        return s.name + (more != "" ? " (" + more + ")" : "");
-    }
-
-    static void ShowAmbience(TextWriter o)
-    {
-        foreach (CandleController candles in Object.FindObjectsOfType<CandleController>())
+        foreach (Heart heart in Object.FindObjectsOfType<Heart>())
         {
-            int lit = candles.flames.Count(f => f.activeSelf);
-            if (lit < candles.flames.Count)
+            if (heart.audioSource.volume >= heart.maxVolume)
             {
-                o.WriteLine("Candles: " + lit + " of " + candles.flames.Count + " lit");
-            }
-        }
-        foreach (CurtainManager wind in Object.FindObjectsOfType<CurtainManager>())
-        {
-            CurtainSetUp curtain = wind.curtains[0].curtainSetUp;
-            o.WriteLine("Wind: " + (CurtainSetUp.blow ? "blowing" : "dropping") + " (turbulence " + wind.windSource.windTurbulence.ToString("0.00")
-                + "), curtain sway " + curtain.GetComponent<Cloth>().externalAcceleration.magnitude.ToString("0.00")
-                + ", pond speed " + wind.water.speedFactor.ToString("0.00")
-                + (curtain.playerInfluence != Vector3.zero ? ", the player's draft stirs the curtain" : ""));
-        }
-        foreach (SwitchMelody piano in Object.FindObjectsOfType<SwitchMelody>())
-        {
-            AudioSource melody = piano.GetComponent<AudioSource>();
-            if (!melody.isPlaying && melody.clip != piano.melodies[0])
-            {
-                o.WriteLine(piano.name + ": next plays " + melody.clip.name);
+                o.WriteLine(heart.name + ": beating loud");
             }
         }
         foreach (DrawerOpen drawer in Object.FindObjectsOfType<DrawerOpen>())
@@ -602,11 +575,12 @@ public static class House
                 o.WriteLine("Desk drawer: open");
             }
         }
-        foreach (RavenController raven in Object.FindObjectsOfType<RavenController>())
+        foreach (SwitchMelody piano in Object.FindObjectsOfType<SwitchMelody>())
         {
-            if (raven.ravenAnimator.GetBool("inConservatory"))
+            AudioSource melody = piano.GetComponent<AudioSource>();
+            if (melody.isPlaying || melody.clip != piano.melodies[0])
             {
-                o.WriteLine("Raven: in the conservatory");
+                o.WriteLine(piano.name + ": " + (melody.isPlaying ? "playing " : "next plays ") + melody.clip.name);
             }
         }
         foreach (LargeObjectPush chair in Object.FindObjectsOfType<LargeObjectPush>())
@@ -617,10 +591,6 @@ public static class House
                 o.WriteLine(chair.name + ": " + (body.isKinematic ? "held still" : "pushed (speed " + body.velocity.magnitude.ToString("0.0") + ")"));
             }
         }
-        foreach (LightTween tween in Object.FindObjectsOfType<LightTween>())
-        {
-            o.WriteLine("Light " + tween.name + ": intensity " + tween.light.intensity.ToString("0.00"));
-        }
         foreach (CustomMovementController body in Object.FindObjectsOfType<CustomMovementController>())
         {
             float look = Signed(body.head.transform.localEulerAngles.y);
@@ -628,6 +598,36 @@ public static class House
             {
                 o.WriteLine("Head turned " + look.ToString("0") + "°, body turning, at " + body.transform.eulerAngles.y.ToString("0") + "°");
             }
+        }
+        foreach (LightTween tween in Object.FindObjectsOfType<LightTween>())
+        {
+            o.WriteLine("Light " + tween.name + ": intensity " + tween.light.intensity.ToString("0.00"));
+        }
+    }
+
+    static void ShowAmbience(TextWriter o)
+    {
+        GameObject house = GameObject.Find("House");
+        string[] playing = house == null ? new string[0] : house.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).Select(Sound).ToArray();
+        if (playing.Length > 0)
+        {
+            o.WriteLine("Sounds: " + string.Join(", ", playing));
+        }
+        foreach (CandleController candles in Object.FindObjectsOfType<CandleController>())
+        {
+            o.WriteLine("Candles: " + candles.flames.Count(f => f.activeSelf) + " of " + candles.flames.Count + " lit");
+        }
+        foreach (CurtainManager wind in Object.FindObjectsOfType<CurtainManager>())
+        {
+            CurtainSetUp curtain = wind.curtains[0].curtainSetUp;
+            o.WriteLine("Wind: " + (CurtainSetUp.blow ? "blowing" : "dropping") + " (turbulence " + wind.windSource.windTurbulence.ToString("0.00")
+                + "), curtain sway " + curtain.GetComponent<Cloth>().externalAcceleration.magnitude.ToString("0.00")
+                + ", pond speed " + wind.water.speedFactor.ToString("0.00")
+                + (curtain.playerInfluence != Vector3.zero ? ", the player's draft stirs the curtain" : ""));
+        }
+        foreach (RavenController raven in Object.FindObjectsOfType<RavenController>())
+        {
+            o.WriteLine("Raven: " + (raven.ravenAnimator.GetBool("inConservatory") ? "in the conservatory" : "at the fireplace"));
         }
         var effects = new List<string>();
         foreach (ChandelierController c in Object.FindObjectsOfType<ChandelierController>())
@@ -665,6 +665,14 @@ public static class House
         {
             o.WriteLine("Effects: " + string.Join(", ", effects));
         }
+    }
+
+    static string Sound(AudioSource s)
+    {
+        string clip = s.clip.name != s.name ? s.clip.name : "";
+        string volume = s.volume < 0.99f ? "volume " + s.volume.ToString("0.0") : "";
+        string more = string.Join(", ", new[] { clip, volume }.Where(x => x != ""));
+        return s.name + (more != "" ? " (" + more + ")" : "");
     }
 
     static float Signed(float degrees)

@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 public static class Make
 {
-    // Layers: the laser's targets, the open book's pages, and the player's own colliders.
+    // Layers: the laser's targets, what it passes through, the open book's pages, and the
+    // player's own colliders.
     public const int WorldLayer = 0;
+    public const int IgnoreRaycastLayer = 2;
     public const int BookLayer = 8;
     public const int PlayerLayer = 9;
 

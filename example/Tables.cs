@@ -111,11 +111,7 @@ public static class Tables
         // Where the cards rest on the table top while nobody plays.
         game.deck.deskLocation = Make.Obj("DeskLocation", g.transform, new Vector3(0, 0.76f, 0.35f)).transform;
 
-        float wasteAngle = deckAngle + Step;
-        if (pileCount != 7)
-        {
-            wasteAngle = deckAngle - Step;
-        }
+        float wasteAngle = pileCount == 7 ? deckAngle + Step : deckAngle - Step;
         GameObject waste = Stack("Waste", g.transform, Quaternion.Euler(0, wasteAngle, 0) * Upright);
         waste.transform.localPosition = OnArc(FoundationOrigin, wasteAngle);
         game.waste = waste.AddComponent<Waste>();
@@ -144,7 +140,13 @@ public static class Tables
         // The seat is where the table stands; the player sits facing the cards.
         var seat = Make.Obj("Seat", g.transform).AddComponent<Seat>();
         seat.bookTrans = Make.Obj("BookPlace", seat.transform, new Vector3(0, 0.9f, 0.4f)).transform;
-        seat.targets = new[] { g };
+        // The chair is frozen while the player sits on it; the laser passes through it.
+        GameObject chair = Make.Obj("Chair", seat.transform);
+        chair.layer = Make.IgnoreRaycastLayer;
+        Make.Box(chair, new Vector3(0.5f, 0.9f, 0.5f)).center = new Vector3(0, 0.45f, 0);
+        chair.AddComponent<Rigidbody>().useGravity = false;
+        chair.AddComponent<LargeObjectPush>();
+        seat.targets = new[] { g, chair };
         TeleportArea area = MainScene.Area("TeleportArea", Vector3.zero, seat, g.transform);
         game.startControl.tp = area;
         return area;
@@ -205,7 +207,8 @@ public static class Tables
         return string.Join(" ", stacks.Select(s => s.CardCount() == 0 ? "--" : Code(s.GetTopCard()) + (s.CardCount() > 1 ? "(" + s.CardCount() + ")" : "")));
     }
 
-    // Each table on a line; a table with a game also shows its stacks, score and labels.
+    // Each table on a line; a table with a game also shows its stacks, its score, the cards held
+    // or lit up and where they can go, and its tutorial label.
     public static void Show(TextWriter o)
     {
         foreach (CardGame game in Object.FindObjectsOfType<CardGame>().OrderBy(t => t.transform.position.x))

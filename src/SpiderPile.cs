@@ -77,6 +77,7 @@ public class SpiderPile : Pile, IVisualMessageTarget {
 		// Local positions only step up in y, one card thickness apart.
 		foreach (Card c in cards){
 			c.transform.localPosition = currentPosition;
+			c.SetStackPosition(transform.TransformPoint(currentPosition), transform.rotation);
 			currentPosition += cardStackIncrementer;
 		}
 		// Check if the next up card needs flipping

@@ -12,7 +12,8 @@ public class HouseTests
         Play.IntoMainScene();
     }
 
-    // What the game plays while the commands run: sounds, animator calls and mixer snapshots.
+    // The commands run with the log on: what the game plays (sounds, animator calls, mixer
+    // snapshots), then what they print.
     static string Heard(params string[] commands)
     {
         TextWriter console = Console.Out;
@@ -21,14 +22,14 @@ public class HouseTests
         UnityHost.LogMedia = true;
         try
         {
-            Play.Run(commands);
+            string shown = Play.Run(commands);
+            return heard + shown;
         }
         finally
         {
             UnityHost.LogMedia = false;
             Console.SetOut(console);
         }
-        return heard.ToString();
     }
 
     [Fact]
@@ -134,8 +135,9 @@ public class HouseTests
     public void TheCurtainsRattleWhileTheWindIsHeardAndTheirLoopSwellsAsThePlayerWalksBy()
     {
         IntoTheHouse();
-        Assert.Contains("Wind: blowing", Play.Run("show"));
-        Assert.Contains("CurtainSound (CurtainRings", Play.Run("show"));
+        string shown = Heard("show");
+        Assert.Contains("Wind: blowing", shown);
+        Assert.Contains("CurtainSound (CurtainRings", shown);
 
         Assert.Contains("[snapshot] : CurtainLoopOn", Heard("hold s", "wait 1", "release s"));
     }
@@ -144,10 +146,10 @@ public class HouseTests
     public void TheRavenFliesOffWhenThePlayerComesNearAndItsFlightBlowsOutACandle()
     {
         IntoTheHouse();
-        string heard = Heard("aim Hall", "click", "wait 3");
+        string heard = Heard("aim Hall", "click", "wait 3", "show");
 
-        Assert.Contains("Raven: in the conservatory", Play.Run("show"));
         Assert.Contains("[audio] Candelabra: one-shot Extinguish", heard);
+        Assert.Contains("Raven: in the conservatory", heard);
     }
 
     [Fact]

@@ -42,7 +42,9 @@ public class JournalTests
 
         string index = Open("aim Journal/Clues", "click", "wait 2", "show");
         Assert.Contains("The Letter (locked) | The Locket (locked) | The Portrait |", index);
-        Assert.Equal(index, Play.Run("aim Journal/The Letter", "click", "wait 2", "show"));
+        string locked = Play.Run("aim Journal/The Letter", "click", "wait 2", "show");
+        Assert.Contains("The Letter (locked) | The Locket (locked)", locked);
+        Assert.DoesNotContain("A letter, folded", locked);
         Assert.Contains("portrait", Play.Run("aim Journal/The Portrait", "click", "wait 2", "show").ToLowerInvariant());
     }
 

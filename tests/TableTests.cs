@@ -75,7 +75,7 @@ public class TableTests
     }
 
     [Fact]
-    public void YukonDealsItsPilesFaceUpAndMovesALegalRun()
+    public void YukonDealsFiveUpOnEachPileMovesALegalCardAndRefusesAStuckOne()
     {
         CardGame game = Sit("Yukon");
         Assert.Equal(new[] { 1, 6, 7, 8, 9, 10, 11 }, game.piles.Select(p => p.CardCount()));
@@ -84,7 +84,7 @@ public class TableTests
     }
 
     [Fact]
-    public void SpiderStartsWithTwoAcesAndTwoKingsUpAndMovesALegalCard()
+    public void SpiderStartsWithTwoAcesAndTwoKingsUpMovesALegalCardAndRefusesAStuckOne()
     {
         CardGame game = Sit("Spider");
         Assert.Equal("aakk", string.Concat(game.foundations.Select(f => Top(f)[0])));
@@ -267,7 +267,6 @@ public class TableTests
     static CardGame Sit(string table)
     {
         Play.IntoMainScene();
-        Random.seed = 5;
         Play.Run("aim " + table + "/FakeDeck", "click", "wait 6");
         Assert.True(Play.Player.IsSitting());
         return GameObject.Find(table).GetComponent<CardGame>();
@@ -291,22 +290,35 @@ public class TableTests
         Play.Run("aim " + table + "/" + Tables.Code(card), "hold click", "wait 0.1", "aim " + table + "/" + to, "wait 0.1", "release click", "wait 1.5");
     }
 
-    // The top card of a pile that can go somewhere lands there; one whose pile has nothing to
-    // move stays where it is.
+    // A card of a pile that has nothing to move stays where it is dragged from; a top card that
+    // can go somewhere lands there. New deals come until there are both.
     static void MovesALegalCardAndRefusesAStuckOne(string table, CardGame game)
     {
-        Card stuck = game.piles.Where(p => p.GetCards().All(c => !c.IsFaceUp() || Targets(game, c).Count == 0))
-            .Select(p => p.GetTopCard()).First();
+        for (int i = 0; i < 20 && (Stuck(game) == null || Movable(game) == null); i++)
+        {
+            Play.Run("aim " + table + "/NewGame", "click", "wait 5");
+        }
+        Card stuck = Stuck(game);
         CardStack home = stuck.GetCardStack();
         Drag(table, stuck, game.piles.First(p => p != home).name);
         Assert.Same(home, stuck.GetCardStack());
 
-        Card card = game.piles.Select(p => p.GetTopCard()).First(c => Targets(game, c).Count > 0);
+        Card card = Movable(game);
         List<CardStack> targets = Targets(game, card);
-        System.IO.File.WriteAllText("/tmp/dbg-" + table + ".txt", Tables.Code(card) + " -> " + string.Join(",", targets.Select(t => t.name)) + "\n" + Play.Run("show", "aim " + table + "/" + Tables.Code(card), "show", "hold click", "wait 0.1", "aim " + table + "/" + targets[0].name, "wait 0.1", "show"));
         Drag(table, card, targets[0].name);
         Assert.Contains(card.GetCardStack(), targets);
         Assert.Empty(UnityHost.Errors);
+    }
+
+    static Card Stuck(CardGame game)
+    {
+        return game.piles.Where(p => p.CardCount() > 0 && p.GetCards().All(c => !c.IsFaceUp() || Targets(game, c).Count == 0))
+            .Select(p => p.GetTopCard()).FirstOrDefault();
+    }
+
+    static Card Movable(CardGame game)
+    {
+        return game.piles.Select(p => p.GetTopCard()).FirstOrDefault(c => c != null && Targets(game, c).Count > 0);
     }
 
     static List<CardStack> Targets(CardGame game, Card card)
