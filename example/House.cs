@@ -75,10 +75,10 @@ public static class House
         steps.rugLeftClips = Clips("RugStepL", 3, 0.3f);
         steps.rubbleRightClips = Clips("RubbleStepR", 3, 0.3f);
         steps.rubbleLeftClips = Clips("RubbleStepL", 3, 0.3f);
-        steps.WoodSnapshot = mixer.FindSnapshot("Wood");
-        steps.MarbleSnapshot = mixer.FindSnapshot("Marble");
-        steps.RugSnapshot = mixer.FindSnapshot("Rug");
-        steps.RubbleSnapshot = mixer.FindSnapshot("Rubble");
+        steps.WoodSnapshot = LoadingScene.Snapshot(mixer, "Wood");
+        steps.MarbleSnapshot = LoadingScene.Snapshot(mixer, "Marble");
+        steps.RugSnapshot = LoadingScene.Snapshot(mixer, "Rug");
+        steps.RubbleSnapshot = LoadingScene.Snapshot(mixer, "Rubble");
 
         GameObject creaks = Make.Obj("Creaks", player.transform);
         Make.Sound(creaks, "Creak1", 1f);
@@ -252,8 +252,8 @@ public static class House
         var manager = Make.Obj("CurtainManager", house, new Vector3(0, 2, -4)).AddComponent<CurtainManager>();
         var mixer = new AudioMixer { name = "WindMixer" };
         manager.windMixer = mixer;
-        manager.windBlowing = mixer.FindSnapshot("WindBlowing");
-        manager.windStop = mixer.FindSnapshot("WindStop");
+        manager.windBlowing = LoadingScene.Snapshot(mixer, "WindBlowing");
+        manager.windStop = LoadingScene.Snapshot(mixer, "WindStop");
         manager.windSource = Make.Child<WindZone>("Wind", house, new Vector3(10, 3, -6));
         manager.water = Make.Child<WaterBasic>("Pond", house, new Vector3(11, 0, -9));
         manager.minTurbulence = 0.2f;
@@ -285,8 +285,8 @@ public static class House
         Make.Sound(rings, "CurtainRings1", 2f);
         var sound = rings.AddComponent<CurtainSound>();
         sound.curtainSounds = Clips("CurtainRings", 3, 2f);
-        sound.curtainLoopOn = loopMixer.FindSnapshot("CurtainLoopOn");
-        sound.curtainLoopOff = loopMixer.FindSnapshot("CurtainLoopOff");
+        sound.curtainLoopOn = LoadingScene.Snapshot(loopMixer, "CurtainLoopOn");
+        sound.curtainLoopOff = LoadingScene.Snapshot(loopMixer, "CurtainLoopOff");
         Make.Sound("CurtainLoop", rings.transform, 4f).loop = true;
     }
 
@@ -434,8 +434,8 @@ public static class House
         var layers = cards.AddComponent<PlayingCardsSoundController>();
         layers.startSound = Make.Sound("SitDownSound", cards.transform, 1f);
         layers.endSound = Make.Sound("StandUpSound", cards.transform, 1f);
-        layers.extraMusicLayer = mixer.FindSnapshot("CardsLayer");
-        layers.regularMusicLayer = mixer.FindSnapshot("MusicRegular");
+        layers.extraMusicLayer = LoadingScene.Snapshot(mixer, "CardsLayer");
+        layers.regularMusicLayer = LoadingScene.Snapshot(mixer, "MusicRegular");
 
         GameObject box = Make.Obj("MusicBox", house, new Vector3(-13, 1, 1));
         var toggle = box.AddComponent<MusicToggle>();

@@ -59,7 +59,10 @@ public static class PlayerRig
         modes.openVRHands = Make.Obj("OpenVRHands", player.transform);
         modes.openVRHands.AddComponent<SteamVR_ControllerManager>();
         modes.fakeHands = Make.Obj("FakeHands", player.transform);
-        modes.standWarnings = new StandWarning[0];
+        var standWarning = Make.Obj("StandWarning", head.transform).AddComponent<StandWarning>();
+        standWarning.head = head.transform;
+        standWarning.warning = Make.Label("StandWarningText", standWarning.transform, "Please return to your seat").gameObject;
+        modes.standWarnings = new[] { standWarning };
 
         // The Daydream controller: the laser comes from here.
         GameObject hand = Make.Obj("DaydreamHand", modes.daydreamCameraRig.transform, HandPosition - Vector3.up);

@@ -17,6 +17,10 @@ public static class View
             float eyes = OculusModeController.activeCamera.transform.position.y - player.transform.position.y;
             o.WriteLine("Player: " + Place(player) + ", eyes at " + eyes.ToString("0.00") + (player.isAdjustingHeight ? ", adjusting height" : ""));
         }
+        if (GameObject.Find("StandWarningText") != null)
+        {
+            o.WriteLine("Stand warning: " + GameObject.Find("StandWarningText").GetComponent<Text>().text);
+        }
         GameObject logo = GameObject.Find("PublisherLogo");
         if (logo != null)
         {

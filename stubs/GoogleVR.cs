@@ -3,7 +3,7 @@
 // (UnityHost buttons "Gvr.Click" and "Gvr.App", UnityHost.ControllerState).
 using UnityEngine;
 
-public enum GvrConnectionState { Error, Disconnected, Scanning, Connecting, Connected }
+public enum GvrConnectionState { Disconnected, Connected }
 
 public static class GvrController
 {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's built-in components and assets: renderers and materials (stored colours,
 // floats and textures; art is blank), lights, cameras, colliders and Physics (raycasts against box
-// and sphere colliders, trigger and collision messages for the player's colliders), rigidbodies,
+// colliders, trigger and collision messages for the player's colliders), rigidbodies,
 // audio (a source plays for its clip's length), Animator (parameters, states, registered events).
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public bool isSupported { get { return true; } }
     }
 
     public class Material : Object
@@ -55,8 +54,6 @@ namespace UnityEngine
         public void SetFloat(string p, float f) { values[p] = f; }
         public Texture GetTexture(string p) { object v; return values.TryGetValue(p, out v) ? v as Texture : null; }
         public void SetTexture(string p, Texture t) { values[p] = t; }
-        public void EnableKeyword(string k) { values["#" + k] = true; }
-        public void DisableKeyword(string k) { values.Remove("#" + k); }
     }
 
     public class Renderer : Component
@@ -83,7 +80,6 @@ namespace UnityEngine
             set { list = value; if (value.Length > 0) material = value[0]; }
         }
         public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
     public class MeshRenderer : Renderer { }
@@ -98,10 +94,6 @@ namespace UnityEngine
         internal Vector3[] points = new Vector3[2];
         public void SetPositions(Vector3[] p) { points = (Vector3[])p.Clone(); }
         public void SetPosition(int i, Vector3 p) { if (i >= points.Length) Array.Resize(ref points, i + 1); points[i] = p; }
-        public void SetVertexCount(int n) { Array.Resize(ref points, n); }
-        public void SetWidth(float a, float b) { }
-        public void SetColors(Color a, Color b) { }
-        public bool useWorldSpace = true;
     }
     public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
     public class ParticleSystem : Component
@@ -110,7 +102,6 @@ namespace UnityEngine
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public bool loop;
-        public float startLifetime;
     }
     public class ParticleEmitter : Component { public bool emit; }
     public class WindZone : Component { public float windMain, windTurbulence, windPulseMagnitude, windPulseFrequency; }
@@ -134,27 +125,19 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point }
     public class Light : Behaviour
     {
-        public float intensity = 1, range = 10, spotAngle = 30;
+        public float intensity = 1;
         public Color color = Color.white;
-        public LightType type = LightType.Point;
     }
 
-    public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
     public class Camera : Behaviour
     {
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>(); } }
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-        public int cullingMask = -1;
+        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera") ?? FindObjectOfType<Camera>(); } }
+        public float fieldOfView = 60;
         public RenderTexture targetTexture;
         public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags;
         public void Render() { }
-        public void AddCommandBuffer(Rendering.CameraEvent e, Rendering.CommandBuffer b) { }
-        public void RemoveCommandBuffer(Rendering.CameraEvent e, Rendering.CommandBuffer b) { }
-        public Ray ScreenPointToRay(Vector3 p) { return new Ray(transform.position, transform.forward); }
         // A plain pinhole projection onto a Screen-sized image.
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
@@ -221,33 +204,7 @@ namespace UnityEngine
         }
         internal override bool Raycast(Ray ray, out float distance) { return BoxHit(ray, center, size, out distance); }
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Bounds WorldBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            return new Bounds(transform.TransformPoint(center), Vector3.one * (2 * r));
-        }
-        internal override bool Raycast(Ray ray, out float distance)
-        {
-            Bounds b = WorldBounds();
-            float r = b.size.x / 2;
-            Vector3 oc = ray.origin - b.center;
-            float bq = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r, disc = bq * bq - c;
-            distance = 0;
-            if (disc < 0) return false;
-            float t = -bq - (float)Math.Sqrt(disc);
-            if (t < 0) t = -bq + (float)Math.Sqrt(disc);
-            if (t < 0) return false;
-            distance = t;
-            return true;
-        }
-    }
     public class CapsuleCollider : Collider { public float radius = 0.5f, height = 2; public Vector3 center; }
-    public class MeshCollider : Collider { }
     public class CharacterController : Collider
     {
         public float radius = 0.5f, height = 2;
@@ -260,7 +217,6 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
             return true;
         }
-        public bool SimpleMove(Vector3 speed) { return Move(speed * Time.deltaTime); }
         internal override Bounds WorldBounds()
         {
             return new Bounds(transform.TransformPoint(center), new Vector3(radius * 2, height, radius * 2));
@@ -272,15 +228,12 @@ namespace UnityEngine
     {
         public bool isKinematic, useGravity = true;
         public Vector3 velocity, angularVelocity;
-        public float mass = 1, drag, angularDrag;
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { velocity += f / mass; }
+        public float mass = 1;
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { velocity += f / mass; }
-        public void MovePosition(Vector3 p) { transform.position = p; }
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += t / mass; }
     }
     public class HingeJoint : Component
     {
-        public bool useLimits, useMotor, useSpring;
         public float angle { get { return transform.localEulerAngles.y; } }
     }
 
@@ -290,7 +243,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-        public Vector3 relativeVelocity;
     }
 
     public static class Physics
@@ -404,9 +356,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, spatialBlend, minDistance = 1, maxDistance = 500;
-        public bool loop, mute, playOnAwake = true;
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
+        public float volume = 1, pitch = 1;
+        public bool loop, playOnAwake = true;
         float startedAt = -1, length;
         bool paused;
         float pausedAt;
@@ -457,30 +408,9 @@ namespace UnityEngine
             if (startedAt >= 0 && isPlaying) UnityHost.Media("audio", gameObject, "stop " + (clip != null ? clip.name : ""));
             startedAt = -1;
         }
-        public void Pause()
-        {
-            if (!isPlaying) return;
-            pausedAt = time;
-            paused = true;
-        }
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            startedAt = Time.time - pausedAt;
-        }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { UnityHost.Media("audio", null, "one-shot " + (c != null ? c.name : "")); }
     }
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1;
-        public static bool pause;
-    }
-    public class AudioReverbZone : Behaviour { }
-
     // ---- animation ----
     public class RuntimeAnimatorController : Object { }
-    public class AnimationClip : Object { public float length = 1; }
 
     public struct AnimatorStateInfo
     {
@@ -489,8 +419,6 @@ namespace UnityEngine
         public bool IsName(string n) { return state == n || (state != null && state.EndsWith("." + n)); }
         public float normalizedTime { get { return stateLength <= 0 ? 1 : (Time.time - start) / stateLength; } }
         public float length { get { return stateLength; } }
-        public int shortNameHash { get { return (state ?? "").GetHashCode(); } }
-        public int fullPathHash { get { return shortNameHash; } }
     }
 
     internal class AnimationEvent
@@ -508,7 +436,6 @@ namespace UnityEngine
         List<KeyValuePair<float, string>> due = new List<KeyValuePair<float, string>>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1;
-        public bool applyRootMotion;
 
         void Update()
         {
@@ -538,7 +465,6 @@ namespace UnityEngine
             UnityHost.Media("animator", gameObject, "trigger " + n);
             Fire(n);
         }
-        public void ResetTrigger(string n) { parameters[n] = false; }
         public void SetBool(string n, bool v)
         {
             parameters[n] = v;
@@ -549,7 +475,6 @@ namespace UnityEngine
         public void SetFloat(string n, float v) { parameters[n] = v; }
         public float GetFloat(string n) { object v; return parameters.TryGetValue(n, out v) && v is float ? (float)v : 0; }
         public void SetInteger(string n, int v) { parameters[n] = v; UnityHost.Media("animator", gameObject, n + " = " + v); Fire(n + "=" + v); }
-        public int GetInteger(string n) { object v; return parameters.TryGetValue(n, out v) && v is int ? (int)v : 0; }
         public void Play(string s) { Play(s, 0, 0); }
         public void Play(string s, int layer) { Play(s, layer, 0); }
         public void Play(string s, int layer, float normalizedTime)
@@ -560,7 +485,6 @@ namespace UnityEngine
             stateStart = Time.time - normalizedTime * stateLength;
             Fire(s);
         }
-        public void Rebind() { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             return new AnimatorStateInfo { state = state, start = stateStart, stateLength = stateLength };
@@ -570,18 +494,9 @@ namespace UnityEngine
 
     public class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
     public class ScriptableObject : Object { }
 
-    public class Animation : Behaviour
-    {
-        public AnimationClip clip;
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; UnityHost.Media("animation", gameObject, "play"); return true; }
-        public bool Play(string s) { isPlaying = true; UnityHost.Media("animation", gameObject, "play " + s); return true; }
-        public void Stop() { isPlaying = false; }
-    }
+    public class Animation : Behaviour { }
 }

@@ -56,7 +56,6 @@ public static class UnityHost
         Engine.LoadScene(build);
     }
 
-    public static void SetKey(KeyCode key, bool held) { SetButton("key:" + key, held); }
     public static void SetButton(string name, bool held)
     {
         if (held) nextHeld.Add(name); else nextHeld.Remove(name);

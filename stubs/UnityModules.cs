@@ -9,9 +9,7 @@ using System.Linq;
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
-    public class BaseEventData { public BaseEventData(EventSystem system) { } }
-    public class PointerEventData : BaseEventData { public PointerEventData(EventSystem system) : base(system) { } }
-    public class EventSystem : UIBehaviour { public static EventSystem current; }
+    public class BaseEventData { }
     public class UIBehaviour : MonoBehaviour { }
     public abstract class BaseInputModule : UIBehaviour { }
 
@@ -45,25 +43,17 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-        public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
     }
     public class MaskableGraphic : Graphic { }
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1;
         public void SetNativeSize() { }
     }
-    public class RawImage : MaskableGraphic { public Texture texture; }
-    public class Toggle : EventSystems.UIBehaviour { public bool isOn; }
-    public class Button : EventSystems.UIBehaviour { }
-    public class CanvasGroup : Component { public float alpha = 1; }
 }
 
 namespace UnityEngine
@@ -85,8 +75,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
-
     public class AudioMixer : Object
     {
         internal Dictionary<string, float> values = new Dictionary<string, float>();
@@ -97,7 +85,6 @@ namespace UnityEngine.Audio
             UnityHost.Media("mixer", null, name + " = " + value);
             return true;
         }
-        public AudioMixerSnapshot FindSnapshot(string name) { return new AudioMixerSnapshot { name = name, audioMixer = this }; }
         public AudioMixerSnapshot current { get; internal set; }
     }
 
@@ -119,12 +106,6 @@ namespace UnityEngine.VR
     public static class VRSettings
     {
         public static float renderScale = 1;
-        public static bool enabled;
-        public static string loadedDeviceName { get { return ""; } }
-    }
-    public static class VRDevice
-    {
-        public static bool isPresent { get { return false; } }
     }
     public static class InputTracking
     {
@@ -134,24 +115,11 @@ namespace UnityEngine.VR
 
 namespace UnityEngine.Rendering
 {
-    public enum CameraEvent { BeforeImageEffects, AfterForwardOpaque, AfterEverything }
-    public class CommandBuffer
-    {
-        public string name;
-        public void Clear() { }
-        public void DrawRenderer(Renderer r, Material m) { }
-        public void Release() { }
-    }
+    public class CommandBuffer { }
 }
 
 namespace UnityEngine.Events
 {
+    // Only the namespace is used.
     public delegate void UnityAction();
-    public class UnityEvent
-    {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-        public void AddListener(UnityAction a) { calls.Add(a); }
-        public void RemoveListener(UnityAction a) { calls.Remove(a); }
-        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
-    }
 }

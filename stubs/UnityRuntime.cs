@@ -13,11 +13,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get { return deltaTime; } }
-        public static float timeScale { get; set; } = 1;
         internal static float levelLoadTime;
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        public static int frameCount { get { return UnityHost.FrameCount; } }
     }
 
     public class YieldInstruction { }
@@ -49,19 +46,15 @@ namespace UnityEngine
         public bool allowSceneActivation = true;
         public bool isDone { get { return loaded; } }
         public float progress { get { return loaded ? 1 : allowSceneActivation ? 0.5f : 0.9f; } }
-        public int priority { get; set; }
     }
 
-    public enum ThreadPriority { Low, BelowNormal, Normal, High }
+    public enum ThreadPriority { Low }
 
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color c) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public static class Application
@@ -89,7 +82,6 @@ namespace UnityEngine
             loading.Add(op);
             return op;
         }
-        public static void LoadLevel(string name) { UnityHost.LoadScene(name); }
     }
 
     public static class Screen
@@ -112,19 +104,15 @@ namespace UnityEngine
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         static bool Down(string n) { return held.Contains(n) && !was.Contains(n); }
-        static bool Up(string n) { return !held.Contains(n) && was.Contains(n); }
 
         public static bool GetKey(KeyCode k) { return held.Contains("key:" + k); }
         public static bool GetKeyDown(KeyCode k) { return Down("key:" + k); }
-        public static bool GetKeyUp(KeyCode k) { return Up("key:" + k); }
         public static bool GetButton(string n) { return held.Contains(n); }
         public static bool GetButtonDown(string n) { return Down(n); }
-        public static bool GetButtonUp(string n) { return Up(n); }
         public static bool GetMouseButton(int i) { return held.Contains("key:Mouse" + i); }
         public static bool GetMouseButtonDown(int i) { return Down("key:Mouse" + i); }
         public static float GetAxis(string n) { float v; return axes.TryGetValue(n, out v) ? v : 0; }
         public static string[] GetJoystickNames() { return new string[0]; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 
     public static class PlayerPrefs
@@ -191,7 +179,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     public static class Resources
