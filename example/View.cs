@@ -15,7 +15,8 @@ public static class View
         {
             PlayerController player = playerObject.GetComponent<PlayerController>();
             float eyes = OculusModeController.activeCamera.transform.position.y - player.transform.position.y;
-            o.WriteLine("Player: " + Place(player) + ", eyes at " + eyes.ToString("0.00") + (player.isAdjustingHeight ? ", adjusting height" : ""));
+            o.WriteLine("Player: " + Place(player) + ", eyes at " + eyes.ToString("0.00") + (player.isAdjustingHeight ? ", adjusting height" : "")
+                + (OculusModeController.IsDaydreamActive() ? ", Daydream rig" : ""));
         }
         if (GameObject.Find("StandWarningText") != null)
         {
@@ -90,7 +91,7 @@ public static class View
         {
             return;
         }
-        o.WriteLine("Book " + book.name + (book.IsOpening ? " (opening)" : book.IsClosing ? " (closing)" : "") + ", page " + (book.curPage + 1) + " of " + book.pages.Count);
+        o.WriteLine("Book " + book.name + (book.IsOpening ? " (opening)" : book.IsClosing ? " (closing)" : "") + (book.IsLastPage() ? ", last page" : ""));
         ShowPage(o, "left", book.pageInstances[0].GetPage());
         ShowPage(o, "right", book.pageInstances[2].GetPage());
     }

@@ -8,7 +8,7 @@ public class StartTests
     {
         Play.Begin();
         string shown = Play.Run("wait 7", "show");
-        Assert.Contains("Book IntroBook, page 1 of 4", shown);
+        Assert.Contains("Book IntroBook\n  right: Welcome.", shown.Replace("\r", ""));
         Assert.Equal(Scenes.Loading, UnityHost.LoadedScene);
 
         shown = Play.Run("click", "wait 2", "click", "wait 2", "click", "wait 2", "click", "wait 14", "show");
