@@ -432,7 +432,7 @@ namespace UnityEngine
         internal Dictionary<string, object> parameters = new Dictionary<string, object>();
         internal List<AnimationEvent> events = new List<AnimationEvent>();
         internal string state = "";
-        internal float stateStart, stateLength = 1;
+        internal float stateStart, stateLength = 1, scrubbedTo;
         List<KeyValuePair<float, string>> due = new List<KeyValuePair<float, string>>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1;
@@ -479,8 +479,9 @@ namespace UnityEngine
         public void Play(string s, int layer) { Play(s, layer, 0); }
         public void Play(string s, int layer, float normalizedTime)
         {
-            // A state played again from a point in it (a scrub) is not logged again.
-            if (state != s || normalizedTime == 0) UnityHost.Media("animator", gameObject, "play " + s);
+            // A state played again at a point in it (a scrub) is not logged again.
+            if (state != s || (normalizedTime == 0 && scrubbedTo != 0)) UnityHost.Media("animator", gameObject, "play " + s);
+            scrubbedTo = normalizedTime;
             state = s;
             stateStart = Time.time - normalizedTime * stateLength;
             Fire(s);
