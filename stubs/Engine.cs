@@ -268,7 +268,9 @@ namespace UnityEngine
                 }
                 object y = top.Current;
                 if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
-                if (y is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)y).seconds;
+                // The wait starts at the end of this frame, when the next frame's time begins, and
+                // the coroutine resumes on the first frame after that time has passed.
+                if (y is WaitForSeconds) co.resumeAt = Time.time + UnityHost.FrameTime + ((WaitForSeconds)y).seconds;
                 else if (y is WaitForEndOfFrame) co.endOfFrame = true;
                 else if (y is Coroutine || y is AsyncOperation) co.wait = y;
                 return;

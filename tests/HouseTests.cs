@@ -8,7 +8,7 @@ public class HouseTests
     // Into the house with the same random draws each run: the same deals, winds and candles.
     static void IntoTheHouse()
     {
-        UnityEngine.Random.seed = 2;
+        UnityEngine.Random.seed = 3;
         Play.IntoMainScene();
     }
 

@@ -49,6 +49,16 @@ public class JournalTests
     }
 
     [Fact]
+    public void ClosingFromAPageEntryLetsThePlayerMoveAgain()
+    {
+        Play.IntoMainScene();
+        Open("aim Journal/Options", "click", "wait 2", "aim Journal/RightPage", "click", "wait 2",
+            "aim Journal/Close Journal", "click", "wait 4");
+
+        Assert.Contains("standing at House/Hall", Play.Run("aim Hall", "click", "wait 3", "show"));
+    }
+
+    [Fact]
     public void OptionsChangeWhatTheySetAndAreKept()
     {
         Play.IntoMainScene();
