@@ -4,7 +4,6 @@ using System.Collections.Generic;
 /// <summary>
 /// The game's words, read once from the TextAsset Resources/Localization. Each line is
 /// "KEY,text": the key runs to the first comma, and "\n" in the text stands for a line break.
-/// Blank lines and lines starting with '#' are skipped.
 /// </summary>
 public static class Localization
 {
@@ -42,20 +41,9 @@ public static class Localization
         strings = new Dictionary<string, string>();
 
         TextAsset asset = Resources.Load(ResourceName, typeof(TextAsset)) as TextAsset;
-        if (asset == null)
-        {
-            Debug.Log("Localization: no " + ResourceName + " resource, keys are shown as they are.");
-            return;
-        }
-
         foreach (string rawLine in asset.text.Split('\n'))
         {
-            string line = rawLine.TrimEnd('\r').TrimStart('\uFEFF');
-            if (line.Length == 0 || line[0] == '#')
-            {
-                continue;
-            }
-
+            string line = rawLine.TrimEnd('\r');
             int comma = line.IndexOf(',');
             if (comma <= 0)
             {

@@ -88,14 +88,7 @@ public class PlayerController : MonoBehaviour
 
         // Moving by nothing too keeps the controller's velocity, which footsteps and creaks
         // follow, at what the player does this frame.
-        if (characterController != null)
-        {
-            characterController.Move(motion);
-        }
-        else if (motion != Vector3.zero)
-        {
-            transform.position += motion;
-        }
+        characterController.Move(motion);
     }
 
     // Phases

@@ -18,9 +18,6 @@ public static class ScreenFade
 
     public static float alpha = 0f;
 
-    // How strongly the lightshafts show, from 0 (off) to 1.
-    public static float lightshaftAlpha = 0f;
-
     // While set, the lightshafts come up as the view clears.
     public static bool FadeLightshafts = false;
 
@@ -59,13 +56,11 @@ public static class ScreenFade
 
     public static void ShowLightshafts()
     {
-        lightshaftAlpha = 1f;
     }
 
     public static void DisableLightshafts()
     {
         FadeLightshafts = false;
-        lightshaftAlpha = 0f;
     }
 
     static void StartFade(float target)
@@ -86,22 +81,6 @@ public static class ScreenFade
     {
         float step = fadeTime > 0f ? deltaTime / fadeTime : 1f;
         alpha = Mathf.MoveTowards(alpha, targetAlpha, step);
-
-        if (FadeLightshafts)
-        {
-            lightshaftAlpha = Mathf.Max(lightshaftAlpha, 1f - alpha);
-        }
-    }
-
-    /// <summary>
-    /// Called by a runner that is being destroyed, so the next fade makes a new one.
-    /// </summary>
-    internal static void RunnerDestroyed(ScreenFadeRunner destroyed)
-    {
-        if (runner == destroyed)
-        {
-            runner = null;
-        }
     }
 
     static void EnsureRunner()

@@ -10,9 +10,4 @@ public class ScreenFadeRunner : MonoBehaviour
     {
         ScreenFade.Step(Time.deltaTime);
     }
-
-    void OnDestroy()
-    {
-        ScreenFade.RunnerDestroyed(this);
-    }
 }

@@ -16,21 +16,15 @@ public class Seat : MonoBehaviour
 
     public void NotifySit()
     {
-        if (targets == null)
-        {
-            return;
-        }
-
-        foreach (GameObject target in targets)
-        {
-            if (target != null)
-            {
-                ExecuteEvents.Execute<ISeatMessageTarget>(target, null, (x, y) => x.OnSit());
-            }
-        }
+        Notify((x, y) => x.OnSit());
     }
 
     public void NotifyStand()
+    {
+        Notify((x, y) => x.OnStand());
+    }
+
+    void Notify(ExecuteEvents.EventFunction<ISeatMessageTarget> call)
     {
         if (targets == null)
         {
@@ -41,7 +35,7 @@ public class Seat : MonoBehaviour
         {
             if (target != null)
             {
-                ExecuteEvents.Execute<ISeatMessageTarget>(target, null, (x, y) => x.OnStand());
+                ExecuteEvents.Execute<ISeatMessageTarget>(target, null, call);
             }
         }
     }

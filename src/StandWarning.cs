@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class StandWarning : MonoBehaviour
 {
-    // The tracked head; the active camera when left empty.
+    // The tracked head.
     public Transform head;
 
     // Shown while the head is out of place.
@@ -39,15 +39,7 @@ public class StandWarning : MonoBehaviour
 
     public void Reset()
     {
-        if (head == null && OculusModeController.activeCamera != null)
-        {
-            head = OculusModeController.activeCamera.transform;
-        }
-
-        if (head != null)
-        {
-            restPosition = head.localPosition;
-        }
+        restPosition = head.localPosition;
 
         if (warning != null)
         {
