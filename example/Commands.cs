@@ -41,7 +41,7 @@ public class Commands
                 break;
             case "key":
                 KeyCode key;
-                if (words.Length > 1 && Enum.TryParse(words[1], true, out key))
+                if (words.Length > 1 && Enum.TryParse(words[1], true, out key) && char.IsLetter(words[1][0]))
                 {
                     Press("key:" + key);
                 }
@@ -97,7 +97,7 @@ public class Commands
             return b;
         }
         KeyCode key;
-        if (Enum.TryParse(what, true, out key))
+        if (Enum.TryParse(what, true, out key) && char.IsLetter(what[0]))
         {
             return "key:" + key;
         }

@@ -357,6 +357,7 @@ public static class House
     static void Parlour(Transform house)
     {
         Room("Parlour", house, new Vector3(-12, 0, -2));
+        Floor("ParlourFloor", house, new Vector3(-12, 0, -2), new Vector3(5, 0.2f, 5), floorMaterial.FloorTypes.Wood);
 
         GameObject piano = Volume("Piano", house, new Vector3(-12, 0.5f, 0), new Vector3(2, 1, 1.5f), true);
         Make.Sound(piano, "PianoMelody1", 6f);
@@ -419,6 +420,7 @@ public static class House
     static void Nursery(Transform house)
     {
         Room("Nursery", house, new Vector3(-12, 0, -8));
+        Floor("NurseryFloor", house, new Vector3(-12, 0, -8), new Vector3(5, 0.2f, 5), floorMaterial.FloorTypes.Wood);
         GameObject crying = Volume("Crying", house, new Vector3(-12, 1, -8), new Vector3(3, 2, 3), true);
         Make.Sound(crying, "Crying", 8f);
         crying.AddComponent<OSPAudioSource>();

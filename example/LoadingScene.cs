@@ -19,6 +19,7 @@ public static class LoadingScene
         controller.mainSource = Make.Sound(Make.Obj("MainMusic", music.transform), "MainTheme", 180f);
         controller.secondSource = Make.Sound(Make.Obj("SecondMusic", music.transform), "Secondary", 180f);
         controller.loadingSource = Make.Sound(Make.Obj("LoadingMusic", music.transform), "LoadingTheme", 60f);
+        controller.loadingSource.loop = true;
         controller.beginning = Snapshot(mixer, "Beginning");
         controller.musicRegular = Snapshot(mixer, "MusicRegular");
         controller.calm = Snapshot(mixer, "Calm");

@@ -58,10 +58,10 @@ public class Foundation : CardStack, IVisualMessageTarget {
 
 			Card oldCard = GetTopCard();
 			if (cardGame.gameType == CardGame.GameType.Spider) {
-				// In Spider the card must come from a SpiderPile or the cast throws; unless its
+				// In Spider the card must come from a SpiderPile or it is refused; unless its
 				// pile is the top row it must share this foundation's position index.
-				SpiderPile pile = (SpiderPile)potentialCard.GetCardStack();
-				if (!pile.isTop && pile.positionIndex != positionIndex)
+				SpiderPile pile = potentialCard.GetCardStack() as SpiderPile;
+				if (pile == null || (!pile.isTop && pile.positionIndex != positionIndex))
 					return false;
                 // Ascending order if the pile starts at Ace, descending otherwise; same suit
                 // either way.

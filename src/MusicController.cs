@@ -64,6 +64,9 @@ nextQueued=false;
 
 	public void FadeToExcitement(int trackIndex=0)
 	{
+	    secondary.TransitionTo(3.5f);
+	    secondSource.clip = tracks[trackIndex];
+	    secondSource.Play();
 	}
 
 

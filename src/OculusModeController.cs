@@ -239,7 +239,7 @@ public class OculusModeController : MonoBehaviour {
 				useFakeHands = false;
 				singleCameraRig.SetActive (false);
 				openVRCameraRig.SetActive (false);
-				openVRCameraRig.SetActive (false);
+				oculusCameraRig.SetActive (false);
 				steamVR.SetActive (false);
 
 				oculusActive = false;

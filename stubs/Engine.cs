@@ -436,6 +436,13 @@ namespace UnityEngine
                 foreach (object e in list) copy.Add(e == null ? null : RemapValue(e, map));
                 return copy;
             }
+            var dict = v as IDictionary;
+            if (dict != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                var copy = (IDictionary)Activator.CreateInstance(v.GetType());
+                foreach (DictionaryEntry e in dict) copy.Add(RemapValue(e.Key, map), e.Value == null ? null : RemapValue(e.Value, map));
+                return copy;
+            }
             return v;
         }
     }

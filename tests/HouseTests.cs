@@ -132,6 +132,15 @@ public class HouseTests
     }
 
     [Fact]
+    public void TheBKeyPlaysTheSecondSourceAndTransitionsToTheSecondaryMix()
+    {
+        IntoTheHouse();
+        string heard = Heard("key B", "show");
+        Assert.Contains("[audio] SecondMusic: play ", heard);
+        Assert.Contains("mix Secondary", heard);
+    }
+
+    [Fact]
     public void TheCurtainsRattleWhileTheWindIsHeardAndTheirLoopSwellsAsThePlayerWalksBy()
     {
         IntoTheHouse();

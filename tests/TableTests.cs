@@ -95,6 +95,27 @@ public class TableTests
     }
 
     [Fact]
+    public void SpiderFoundationCardsAreLookedAtWithoutErrorAndTakeNoCardFromTheWrongPairOfPiles()
+    {
+        CardGame game = Sit("Spider");
+        foreach (Foundation foundation in game.foundations)
+        {
+            Assert.Equal("", Play.Run("aim Spider/" + Top(foundation), "wait 0.5"));
+        }
+        Assert.Empty(UnityHost.Errors);
+
+        // The first ace's two is refused from a pile under the second foundation, taken from its own.
+        Foundation first = game.foundations[0];
+        Card two = Find(game, "2" + Top(first)[1]);
+        two.GetCardStack().RemoveCard(two);
+        game.piles[2].AddCard(two);
+        Assert.False(first.CanAddCard(new List<Card> { two }));
+        game.piles[2].RemoveCard(two);
+        game.piles[0].AddCard(two);
+        Assert.True(first.CanAddCard(new List<Card> { two }));
+    }
+
+    [Fact]
     public void FreeCellDealsAllCardsUpMovesOneToACellAndTakesBackADragAwayFromItsTargets()
     {
         CardGame game = Sit("FreeCell");
