@@ -404,7 +404,7 @@ namespace UnityEngine
             to.transform.parentTransform = null;
         }
 
-        // References into the copied tree point at the copy; lists and arrays are copied.
+        // References into the copied tree point at the copy; lists, arrays and dictionaries are copied.
         static void Remap(Component c, Dictionary<object, object> map)
         {
             for (Type t = c.GetType(); t != typeof(Object) && t != null; t = t.BaseType)
