@@ -512,7 +512,7 @@ public static class House
         }
         foreach (Footsteps steps in Object.FindObjectsOfType<Footsteps>())
         {
-            AudioMixerSnapshot surface = steps.WoodSnapshot.audioMixer.current;
+            AudioMixerSnapshot surface = UnityHost.Snapshot(steps.WoodSnapshot.audioMixer);
             if (surface != null)
             {
                 o.WriteLine("Footsteps: " + surface.name.ToLowerInvariant());
@@ -556,7 +556,7 @@ public static class House
             return;
         }
         AudioSource track = new[] { music.mainSource, music.loadingSource }.FirstOrDefault(s => s.isPlaying);
-        AudioMixerSnapshot mix = music.calm.audioMixer != null ? music.calm.audioMixer.current : null;
+        AudioMixerSnapshot mix = music.calm.audioMixer != null ? UnityHost.Snapshot(music.calm.audioMixer) : null;
         o.WriteLine("Music: " + (track != null ? track.clip.name : "silent") + (mix != null ? ", mix " + mix.name : ""));
     }
 

@@ -18,7 +18,7 @@ public static class Program
 
         var commands = new Commands(Console.Out);
         string line;
-        while (!Application.isQuitting && (line = Console.ReadLine()) != null)
+        while (!UnityHost.Quitting && (line = Console.ReadLine()) != null)
         {
             commands.Run(line);
         }

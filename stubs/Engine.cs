@@ -74,11 +74,10 @@ namespace UnityEngine
             }
         }
 
-        public static bool Call(Component c, string name, object arg = null, bool needArg = false)
+        public static bool Call(Component c, string name, object arg = null)
         {
             MethodInfo m = Find(c.GetType(), name);
             if (m == null) return false;
-            if (m.GetParameters().Length == 1 && arg == null && !needArg) arg = null;
             Invoke(c, name, arg);
             return true;
         }
@@ -89,7 +88,6 @@ namespace UnityEngine
             if (quitting) return;
             errors.Add(e);
             Console.WriteLine(e.GetType().Name + ": " + e.Message);
-            if (UnityHost.ShowStackTraces) Console.WriteLine(e.StackTrace);
         }
 
         // ---- activation ----

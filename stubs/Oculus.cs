@@ -23,8 +23,6 @@ public static class OVRInput
 
 public struct OVRPose
 {
-    public Vector3 position;
-    public Quaternion orientation;
 }
 
 public class OVRDisplay

@@ -80,28 +80,20 @@ namespace UnityEngine
             set { list = value; if (value.Length > 0) material = value[0]; }
         }
         public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
+    public class SpriteRenderer : Renderer { }
     public class LineRenderer : Renderer
     {
         internal Vector3[] points = new Vector3[2];
         public void SetPositions(Vector3[] p) { points = (Vector3[])p.Clone(); }
-        public void SetPosition(int i, Vector3 p) { if (i >= points.Length) Array.Resize(ref points, i + 1); points[i] = p; }
     }
     public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public bool loop;
+        public void Play() { }
+        public void Stop() { }
     }
     public class ParticleEmitter : Component { public bool emit; }
     public class WindZone : Component { public float windMain, windTurbulence, windPulseMagnitude, windPulseFrequency; }
@@ -128,15 +120,12 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1;
-        public Color color = Color.white;
     }
 
     public class Camera : Behaviour
     {
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera") ?? FindObjectOfType<Camera>(); } }
         public float fieldOfView = 60;
         public RenderTexture targetTexture;
-        public Color backgroundColor = Color.black;
         public void Render() { }
         // A plain pinhole projection onto a Screen-sized image.
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -232,23 +221,18 @@ namespace UnityEngine
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { velocity += f / mass; }
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += t / mass; }
     }
-    public class HingeJoint : Component
-    {
-        public float angle { get { return transform.localEulerAngles.y; } }
-    }
+
+    public class HingeJoint : Component { }
 
     public class Collision
     {
         public Collider collider;
-        public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         static IEnumerable<Collider> Live()
         {
@@ -268,24 +252,14 @@ namespace UnityEngine
                 {
                     best = d;
                     found = true;
-                    hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                    hit = new RaycastHit { collider = c, point = ray.GetPoint(d) };
                 }
             }
             return found;
         }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Raycast(ray, out h, maxDistance, layerMask);
-        }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit h;
-            return Raycast(new Ray(origin, direction), out h, maxDistance, layerMask);
         }
 
         static readonly HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
@@ -339,7 +313,7 @@ namespace UnityEngine
                 foreach (Component c in g.components.ToArray())
                 {
                     var m = c as MonoBehaviour;
-                    if (m != null && m.Runs) Engine.Call(m, message, arg, true);
+                    if (m != null && m.Runs) Engine.Call(m, message, arg);
                 }
             }
         }
@@ -349,7 +323,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length = 1;
-        public int samples { get { return (int)(length * frequency); } }
         public int frequency { get { return 44100; } }
     }
 
@@ -418,7 +391,6 @@ namespace UnityEngine
         internal float start, stateLength;
         public bool IsName(string n) { return state == n || (state != null && state.EndsWith("." + n)); }
         public float normalizedTime { get { return stateLength <= 0 ? 1 : (Time.time - start) / stateLength; } }
-        public float length { get { return stateLength; } }
     }
 
     internal class AnimationEvent
@@ -435,7 +407,6 @@ namespace UnityEngine
         internal float stateStart, stateLength = 1, scrubbedTo;
         List<KeyValuePair<float, string>> due = new List<KeyValuePair<float, string>>();
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1;
 
         void Update()
         {
@@ -443,7 +414,7 @@ namespace UnityEngine
             {
                 if (kv.Key > Time.time + 1e-4f) continue;
                 due.Remove(kv);
-                SendMessage(kv.Value, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage(kv.Value, null, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -472,11 +443,7 @@ namespace UnityEngine
             Fire(n + "=" + v);
         }
         public bool GetBool(string n) { object v; return parameters.TryGetValue(n, out v) && v is bool && (bool)v; }
-        public void SetFloat(string n, float v) { parameters[n] = v; }
-        public float GetFloat(string n) { object v; return parameters.TryGetValue(n, out v) && v is float ? (float)v : 0; }
         public void SetInteger(string n, int v) { parameters[n] = v; UnityHost.Media("animator", gameObject, n + " = " + v); Fire(n + "=" + v); }
-        public void Play(string s) { Play(s, 0, 0); }
-        public void Play(string s, int layer) { Play(s, layer, 0); }
         public void Play(string s, int layer, float normalizedTime)
         {
             // A state played again at a point in it (a scrub) is not logged again.
@@ -490,7 +457,6 @@ namespace UnityEngine
         {
             return new AnimatorStateInfo { state = state, start = stateStart, stateLength = stateLength };
         }
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { return null; }
     }
 
     public class StateMachineBehaviour : ScriptableObject

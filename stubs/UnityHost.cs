@@ -5,12 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Audio;
 
 public static class UnityHost
 {
     public static float FrameTime = 1f / 30f;
     public static int FrameCount { get; private set; }
-    public static bool ShowStackTraces;
     public static bool LogMedia;
     public static GvrConnectionState ControllerState = GvrConnectionState.Connected;
 
@@ -18,6 +18,7 @@ public static class UnityHost
     static readonly HashSet<string> nextHeld = new HashSet<string>();
 
     public static string LoadedScene { get; private set; }
+    public static bool Quitting { get { return Application.isQuitting; } }
     public static List<Exception> Errors { get { return Engine.errors; } }
 
     public static string DataPath
@@ -62,7 +63,6 @@ public static class UnityHost
     }
     public static bool IsHeld(string name) { return Input.held.Contains(name); }
     public static bool IsDown(string name) { return Input.held.Contains(name) && !Input.was.Contains(name); }
-    public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 
     // Fires the animator's event (SendMessage of method) delay seconds after the trigger or
     // state is set; with state, the animator reports that state for delay seconds. The trigger ""
@@ -71,6 +71,9 @@ public static class UnityHost
     {
         animator.events.Add(new UnityEngine.AnimationEvent { trigger = trigger, delay = delay, method = method, state = state });
     }
+
+    // The snapshot the mixer is at: the last one transitioned to.
+    public static AudioMixerSnapshot Snapshot(AudioMixer mixer) { return mixer.current; }
 
     public static AudioClip Clip(string name, float length) { return new AudioClip { name = name, length = length }; }
 

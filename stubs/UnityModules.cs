@@ -42,7 +42,6 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
     }
     public class MaskableGraphic : Graphic { }
     public class Text : MaskableGraphic
@@ -85,7 +84,7 @@ namespace UnityEngine.Audio
             UnityHost.Media("mixer", null, name + " = " + value);
             return true;
         }
-        public AudioMixerSnapshot current { get; internal set; }
+        internal AudioMixerSnapshot current;
     }
 
     public class AudioMixerSnapshot : Object

@@ -45,7 +45,6 @@ namespace UnityEngine
         internal bool loaded;
         public bool allowSceneActivation = true;
         public bool isDone { get { return loaded; } }
-        public float progress { get { return loaded ? 1 : allowSceneActivation ? 0.5f : 0.9f; } }
     }
 
     public enum ThreadPriority { Low }
@@ -53,7 +52,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
     }
 
@@ -69,7 +67,7 @@ namespace UnityEngine
         {
             get { return dataPath ?? Path.Combine(Path.GetTempPath(), "solitaire-data"); }
         }
-        public static bool isQuitting { get; internal set; }
+        internal static bool isQuitting;
         public static void Quit()
         {
             isQuitting = true;
@@ -161,13 +159,6 @@ namespace UnityEngine
             int v;
             return Values.TryGetValue(key, out s) && int.TryParse(s, out v) ? v : defaultValue;
         }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            string s;
-            float v;
-            return Values.TryGetValue(key, out s) && float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
         public static void SetString(string key, string value) { Set(key, value); }
         public static string GetString(string key, string defaultValue = "")
         {
@@ -189,7 +180,6 @@ namespace UnityEngine
         static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
             if (type != typeof(TextAsset))

@@ -51,7 +51,7 @@ public class iTween : MonoBehaviour
             Destroy(this);
             if (onComplete != null && completeTarget != null)
             {
-                completeTarget.SendMessage(onComplete, SendMessageOptions.DontRequireReceiver);
+                completeTarget.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

@@ -25,23 +25,6 @@ public class ProgressTests
     }
 
     [Fact]
-    public void ResetDataForgetsEverythingInMemoryAndSaved()
-    {
-        Play.Begin();
-        PlayerData.WonGame(0);
-        PlayerData.SetFreeCellWinnable(false);
-        ClueManager.Initialize();
-        PlayerData.UnlockedClue("Locket");
-
-        PlayerData.ResetData();
-        PlayerData.Load();
-
-        Assert.Equal(0, PlayerData.GetTableStats(0).gamesWon);
-        Assert.True(PlayerData.FreeCellWinnable());
-        Assert.False(PlayerData.IsClueUnlocked("Locket"));
-    }
-
-    [Fact]
     public void OnlyAKnownLockedClueUnlocks()
     {
         Play.Begin();

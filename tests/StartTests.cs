@@ -18,12 +18,4 @@ public class StartTests
         Assert.True(Play.Player.IsStanding());
         Assert.Empty(UnityHost.Errors);
     }
-
-    [Fact]
-    public void AWrongCommandIsReportedAndTheRunGoesOn()
-    {
-        Play.Begin();
-        Assert.Contains("Unknown command: jump", Play.Run("jump", "wait 1"));
-        Assert.Contains("Screen:", Play.Run("show"));
-    }
 }

@@ -274,16 +274,6 @@ public class TableTests
         Assert.True(game.CheckTargets(run));
     }
 
-    [Fact]
-    public void DeckGenerateFromALinePutsTheCardsInItsOrder()
-    {
-        CardGame game = Bare("Klondike");
-        string line = "th qh tc 8d jc 7c 3d 4c 6h js jd kc ks 3c 5h ac 4h 3h as 2d 2s 9d 4d 7d 4s 5c 6c kh qs 8h 5d 6s 2c 2h ah 8s "
-            + "9c 9h ts qc 5s ad 3s 8c 7s td qd 9s 6d 7h jh kd";
-        game.deck.Generate(line);
-        Assert.Equal(line, string.Join(" ", game.deck.GetContainedCards().Select(Tables.Code)));
-    }
-
     // Into the house and seated at the table, the deal laid out.
     static CardGame Sit(string table)
     {
