@@ -213,18 +213,19 @@ public static class Journal
         }
         journal.controls1Prefabs = new List<GameObject>();
         journal.controls2Prefabs = new List<GameObject>();
-        journal.instructionsPrefabs = new List<GameObject>();
+        // How to Play: its art is a blank page.
+        journal.instructionsPrefabs = new List<GameObject> { UnityHost.LoadPrefab("BookPage") };
         journal.heightAdjustPrefabs = new List<GameObject> { UnityHost.LoadPrefab("Journal/Height") };
         journal.clueTOCPrefabs = new List<GameObject> { UnityHost.LoadPrefab("Journal/ClueIndex") };
         return journal;
     }
 
-    // Clues to find in the house, and an unlock card for each table.
+    // The clue to find in the house (won games give the others), and an unlock card for each table.
     public static void BuildWorld()
     {
         GameObject world = Make.Obj("Clues");
         var mixer = new AudioMixer { name = "ClueMixer" };
-        string[] ids = { "Letter", "Locket", "Portrait" };
+        string[] ids = { "Letter" };
         for (int i = 0; i < ids.Length; i++)
         {
             GameObject g = Make.Obj(ids[i], world.transform, new Vector3(-3f + 1.5f * i, 1.2f, 3f));

@@ -12,8 +12,14 @@ public static class LoadingScene
 
         var loading = Make.Obj("Loading").AddComponent<Loading>();
         loading.blackTextureForSkybox = new Texture2D(1, 1);
+        Intro(null).loading = loading;
+    }
 
-        GameObject music = Make.Obj("Floating Sound Objects");
+    // The intro: the music that carries on into the house, the book light, and the intro book
+    // with the publisher logo and the loading text.
+    public static LoadingBook Intro(Transform parent)
+    {
+        GameObject music = Make.Obj("Floating Sound Objects", parent);
         var controller = music.AddComponent<MusicController>();
         var mixer = new AudioMixer { name = "MusicMixer" };
         controller.mainSource = Make.Sound(Make.Obj("MainMusic", music.transform), "MainTheme", 180f);
@@ -26,13 +32,12 @@ public static class LoadingScene
         controller.secondary = Snapshot(mixer, "Secondary");
         controller.tracks = new List<AudioClip> { Make.Clip("MainTheme", 180f), Make.Clip("HouseTheme", 150f) };
 
-        var light = Make.Obj("BookLight", null, new Vector3(0, 2.5f, 0.6f)).AddComponent<Light>();
+        var light = Make.Obj("BookLight", parent, new Vector3(0, 2.5f, 0.6f)).AddComponent<Light>();
         var tween = light.gameObject.AddComponent<LightTween>();
         tween.light = light;
 
-        GameObject intro = Make.Obj("Intro");
+        GameObject intro = Make.Obj("Intro", parent);
         var book = intro.AddComponent<LoadingBook>();
-        book.loading = loading;
         book.book = Journal.IntroBook(intro.transform);
         book.bookInstructionUI = Make.Label("BookInstructions", intro.transform, "Click to turn the page").gameObject;
         book.loadingUI = Make.Obj("LoadingUI", intro.transform);
@@ -41,6 +46,7 @@ public static class LoadingScene
         book.pubLogo.SetActive(false);
         book.loadingMusic = controller;
         book.lightTween = tween;
+        return book;
     }
 
     public static AudioMixerSnapshot Snapshot(AudioMixer mixer, string name)

@@ -7,11 +7,12 @@ public static class MainScene
 {
     public static void Build()
     {
-        // Used only when the game starts in this scene; coming from the Loading scene it removes
-        // itself and its stand-in player.
+        // Used only when the game starts in this scene: its own player, who holds the Loading
+        // scene's intro; coming from the Loading scene it removes itself and that player.
         GameObject handOff = Make.Obj("MainSceneLoadingPrefab");
         var mainLoading = handOff.AddComponent<MainSceneLoading>();
-        mainLoading.player = Make.Obj("PlayerPlaceholder", handOff.transform);
+        mainLoading.player = PlayerRig.Build();
+        LoadingScene.Intro(mainLoading.player.transform).mainSceneLoading = mainLoading;
         mainLoading.playerLoadingStart = Make.Obj("PlayerLoadingStart", handOff.transform).transform;
 
         List<TeleportArea> tables = Tables.Build();

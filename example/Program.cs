@@ -1,6 +1,6 @@
 // The start: plays Unity's part for the game. It registers the two scenes and the prefabs, which
-// Scenes builds in code, loads the Loading scene, steps frames at 30 a second and reads commands
-// from standard input (see the README for the list).
+// Scenes builds in code, loads the Loading scene (or the scene named on the command line), steps
+// frames at 30 a second and reads commands from standard input (see the README for the list).
 using System;
 using System.IO;
 using System.Linq;
@@ -13,7 +13,7 @@ public static class Program
         UnityHost.DataPath = System.Environment.GetEnvironmentVariable("SOLITAIRE_DATA")
             ?? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "solitaire-vr");
         Scenes.Register();
-        UnityHost.LoadScene(Scenes.Loading);
+        UnityHost.LoadScene(args.Length > 0 ? args[0] : Scenes.Loading);
         UnityHost.Step();
 
         var commands = new Commands(Console.Out);

@@ -1,4 +1,4 @@
-// The card tables in the house: one per game type and a small Klondike table with the tutorial.
+// The card tables in the house: one per game type; the Klondike table starts with the tutorial.
 // Each table object is the CardGame with its stacks, the fake deck to sit down with, its teleport
 // area and seat, and its sounds. The player sits at the table object's position facing +z; the
 // cards stand upright on arcs around the player, the piles below, the foundations and cells above.
@@ -28,8 +28,7 @@ public static class Tables
     {
         return new List<TeleportArea>
         {
-            Table("Tutorial", CardGame.GameType.Klondike, 4, new Vector3(-6, 0, 1.5f), true),
-            Table("Klondike", CardGame.GameType.Klondike, 0, new Vector3(-3, 0, 1.5f)),
+            Table("Klondike", CardGame.GameType.Klondike, 0, new Vector3(-3, 0, 1.5f), true),
             Table("Yukon", CardGame.GameType.Yukon, 1, new Vector3(0, 0, 1.5f)),
             Table("FreeCell", CardGame.GameType.FreeCell, 2, new Vector3(3, 0, 1.5f)),
             Table("Spider", CardGame.GameType.Spider, 3, new Vector3(6, 0, 1.5f)),
@@ -128,7 +127,9 @@ public static class Tables
         Make.Mesh(Make.Obj("TableTop", g.transform, new Vector3(0, 0.72f, 0.45f)));
         game.fakeDeck = Make.Obj("FakeDeck", g.transform, new Vector3(0, 0.76f, 0.35f));
         Make.Mesh(game.fakeDeck, Make.Mat("FakeDeck", "_RimColor"));
-        Make.Box(game.fakeDeck, new Vector3(0.11f, 0.05f, 0.15f));
+        // The start control, off from the deal until the player stands, covers the cards' places,
+        // so the laser finds it and not the deck, whose cards are made by the table's first deal.
+        Make.Box(game.fakeDeck, new Vector3(1f, 0.6f, 0.3f)).center = new Vector3(0, 0.24f, 0.15f);
         game.startControl = game.fakeDeck.AddComponent<GameControl>();
         game.startControl.cardGame = game;
 

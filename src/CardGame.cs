@@ -178,6 +178,10 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         FallDownSound = GameObject.Find("EndCardGame").GetComponent<AudioSource>();
 
         tableStats = PlayerData.GetTableStats(TableID);
+        // A won tutorial is not dealt again.
+        if (tableStats.playedTutorial) {
+            UseTutorial = false;
+        }
 
         if (gameType != GameType.Klondike) {
             deck.Generate(1, this);

@@ -28,6 +28,9 @@ public class MainSceneLoading : MonoBehaviour
             Destroy(player);
             return;
         }
+
+        // Started here, the clue list is read as the Loading scene reads it.
+        ClueManager.Initialize();
     }
 
     private IEnumerator Start()

@@ -27,10 +27,10 @@ public class JournalTests
     {
         Play.IntoMainScene();
 
-        string shown = Play.Run("aim Locket", "click", "wait 6", "show");
+        string shown = Play.Run("aim Letter", "click", "wait 6", "show");
 
-        Assert.True(PlayerData.IsClueUnlocked("Locket"));
-        Assert.Contains("A silver locket", shown);
+        Assert.True(PlayerData.IsClueUnlocked("Letter"));
+        Assert.Contains("A letter, folded", shown);
     }
 
     [Fact]

@@ -12,14 +12,16 @@ public static class Play
 {
     public static string DataFolder { get; private set; }
 
-    public static void Begin(string dataFolder = null)
+    public static void Begin(string dataFolder = null, string scene = Scenes.Loading)
     {
         UnityHost.Reset();
         DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
         UnityHost.DataPath = DataFolder;
         PlayerData.Load();
+        // As at a new start, before any Loading scene has run.
+        OculusModeController.StartInMainScene = true;
         Scenes.Register();
-        UnityHost.LoadScene(Scenes.Loading);
+        UnityHost.LoadScene(scene);
         UnityHost.Step();
     }
 

@@ -20,6 +20,19 @@ public class StartTests
     }
 
     [Fact]
+    public void OpenedFirstTheHouseRunsItsOwnIntroAndFadesInWithThePlayerAtTheStart()
+    {
+        Play.Begin(scene: Scenes.Main);
+        Assert.Contains("Book IntroBook", Play.Run("wait 7", "show"));
+
+        string shown = Play.Run("click", "wait 2", "click", "wait 2", "click", "wait 2", "click", "wait 14", "show");
+
+        Assert.Contains("Screen: clear", shown);
+        Assert.Contains("Player: standing at StartArea", shown);
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
     public void AWrongCommandIsReportedAndTheRunGoesOn()
     {
         Play.Begin();

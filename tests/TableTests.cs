@@ -17,6 +17,14 @@ public class TableTests
         + "jc>t1 d 9s>t3 8d>t3 9c>f d 6d>t3 d 7h>f d d kd>t4 d 8h>f 8s>t2 9h>f th>f 9d>t0 tc>f jc>f d 5d>f 6d>f 7d>f d 6s>f "
         + "7s>f 8s>f 8d>f 9d>f 9s>f ts>f td>f jd>f qd>f js>f qs>f kd>f ks>f d qc>f d jh>f qh>f kh>f kc>f";
 
+    // A winning play of the tutorial's deal, its five prompted moves first.
+    const string TutorialLine = "8h>t2 as>f 2s>f kd>t0 9c>t4 th>t6 7s>t6 9h>t5 8c>t5 kh>t1 d d qd>t3 js>t3 7c>t6 d qs>t0 d d d "
+        + "jh>t0 tc>t0 d qc>t1 d d 7h>t0 6c>t0 d d d d 5h>t0 d 3s>f d 4s>f d d ah>f d 2d>t4 d d 6d>t3 d 2h>f d "
+        + "6s>t2 d d d d d 4c>t0 d 5c>t3 4d>t3 3c>t3 5s>f 8d>t4 ac>f 6h>t4 7d>t6 ks>t2 5d>t6 3h>f jc>t5 3d>t0 qh>t2 "
+        + "d d 4h>f 4c>t6 5h>f 6h>f 5d>t0 6s>f 6c>t6 7h>f 6d>t4 7s>f 8h>f 7d>t0 8s>f ad>f 2d>f 3d>f ts>t6 8d>t3 "
+        + "9s>f ts>f th>t2 js>f jh>t1 qs>f d 2c>f 3c>f 4c>f 4d>f 5d>f 5c>f 6c>f 6d>f 7d>f 7c>f 8c>f 9h>f 8d>f 9c>f "
+        + "tc>f th>f jh>f jc>f qc>f qh>f kh>f ks>f d 9d>f";
+
     [Fact]
     public void KlondikeDealsMovesRefusesDrawsUndoesAndWinsAWinnableLine()
     {
@@ -44,29 +52,7 @@ public class TableTests
         Assert.Equal("qs", Top(game.waste));
         Assert.Equal(23, game.deck.GetContainedCardsRemaining());
 
-        foreach (string step in KlondikeLine1.Split(' '))
-        {
-            if (game.deck.GetCardsRemaining() == 0 && game.waste.CardCount() == 0 && game.piles.All(p => p.IsCompete()))
-            {
-                break;
-            }
-            if (step == "d")
-            {
-                game.deck.Select();
-            }
-            else
-            {
-                Card card = Find(game, step.Substring(0, 2));
-                List<Card> run = card.GetCardStack().CanRemoveCard(card);
-                CardStack to = step[3] == 'f' ? game.foundations.First(f => f.CanAddCard(run)) : game.piles[step[4] - '0'];
-                game.SetSelectedCard(run);
-                game.UpdateTargets();
-                game.SelectCardStack(to);
-                Assert.Same(to, card.GetCardStack());
-            }
-            Play.Run("wait 1");
-        }
-        Play.Run("wait 12");
+        PlayLine(game, KlondikeLine1);
 
         Assert.Equal(1, PlayerData.GetTableStats(0).gamesWon);
         Assert.True(PlayerData.OnBoardingCompleted);
@@ -113,17 +99,32 @@ public class TableTests
     }
 
     [Fact]
-    public void TheTutorialTableDealsItsDeckAndPromptsOnItsLabel()
+    public void TheKlondikeTableStartsWithTheTutorialDeckAndPromptsOnItsLabel()
     {
-        CardGame game = Sit("Tutorial");
+        CardGame game = Sit("Klondike");
         Assert.Equal("as 8h 9c kd th", string.Join(" ", game.piles.Take(5).Select(p => Top(p))));
         Assert.Contains("label: Move the highlighted card stack with the arrow keys or select one with the mouse.", Play.Run("show"));
 
-        Play.Run("aim Tutorial/8h", "hold click", "wait 0.1");
+        Play.Run("aim Klondike/8h", "hold click", "wait 0.1");
         Assert.Contains("label: Move the eight of hearts onto the nine of clubs.", Play.Run("show"));
-        Play.Run("aim Tutorial/Pile2", "wait 0.1", "release click", "wait 1.5");
+        Play.Run("aim Klondike/Pile2", "wait 0.1", "release click", "wait 1.5");
         Assert.Equal("8h", Top(game.piles[2]));
         Assert.Contains("label: You can also move whole stacks of cards.", Play.Run("show"));
+    }
+
+    [Fact]
+    public void AWonTutorialIsNotDealtAgainAndThreeCardDrawEndsTheKlondikeGame()
+    {
+        PlayLine(Sit("Klondike"), TutorialLine);
+        Assert.Equal(1, PlayerData.GetTableStats(0).gamesWon);
+
+        CardGame game = Sit("Klondike", Play.DataFolder);
+        Assert.DoesNotContain("label:", Play.Run("show"));
+
+        Play.Run("key M", "wait 3", "aim Journal/Options", "click", "wait 2", "aim Journal/Three Card Draw", "click", "click");
+        Assert.Contains("Table Klondike (Klondike): no game", Play.Run("show"));
+        Play.Run("key M", "wait 4");
+        Assert.Equal(3, game.waste.CardCount());
     }
 
     [Fact]
@@ -264,9 +265,9 @@ public class TableTests
     }
 
     // Into the house and seated at the table, the deal laid out.
-    static CardGame Sit(string table)
+    static CardGame Sit(string table, string dataFolder = null)
     {
-        Play.IntoMainScene();
+        Play.IntoMainScene(dataFolder);
         Play.Run("aim " + table + "/FakeDeck", "click", "wait 6");
         Assert.True(Play.Player.IsSitting());
         return GameObject.Find(table).GetComponent<CardGame>();
@@ -282,6 +283,35 @@ public class TableTests
         CardGame game = GameObject.Find(table).GetComponent<CardGame>();
         game.deck.Generate(1, game);
         return game;
+    }
+
+    // Plays a line through the table's own selection, a step a second, until the game finishes
+    // itself or the line ends, then lets the win play out.
+    static void PlayLine(CardGame game, string line)
+    {
+        foreach (string step in line.Split(' '))
+        {
+            if (game.deck.GetCardsRemaining() == 0 && game.waste.CardCount() == 0 && game.piles.All(p => p.IsCompete()))
+            {
+                break;
+            }
+            if (step == "d")
+            {
+                game.deck.Select();
+            }
+            else
+            {
+                Card card = Find(game, step.Substring(0, 2));
+                List<Card> run = card.GetCardStack().CanRemoveCard(card);
+                CardStack to = step[3] == 'f' ? game.foundations.First(f => f.CanAddCard(run)) : game.piles[step[4] - '0'];
+                game.SetSelectedCard(run);
+                game.UpdateTargets();
+                game.SelectCardStack(to);
+                Assert.Same(to, card.GetCardStack());
+            }
+            Play.Run("wait 1");
+        }
+        Play.Run("wait 12");
     }
 
     // As a player does it: point at the card, hold the click, point at the stack and let go.
