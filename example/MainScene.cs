@@ -12,7 +12,10 @@ public static class MainScene
         GameObject handOff = Make.Obj("MainSceneLoadingPrefab");
         var mainLoading = handOff.AddComponent<MainSceneLoading>();
         mainLoading.player = PlayerRig.Build();
-        LoadingScene.Intro(mainLoading.player.transform).mainSceneLoading = mainLoading;
+        LoadingBook intro = LoadingScene.Intro(mainLoading.player.transform);
+        intro.mainSceneLoading = mainLoading;
+        // The loading text goes with the hand-off object once the house has faded in.
+        intro.loadingUI.transform.SetParent(handOff.transform);
         mainLoading.playerLoadingStart = Make.Obj("PlayerLoadingStart", handOff.transform).transform;
 
         List<TeleportArea> tables = Tables.Build();
