@@ -38,7 +38,7 @@ public class AnimatedCard : MonoBehaviour
         float valNOver5 = valN / 5;
         float valNMod5 = valN % 5;
         Vector2 facePos = new Vector2(valNMod5 * 0.2f, (2 - valNOver5) * 0.33333334f);
-        cardMeshRenderer.materials[faceIndex].mainTextureOffset = facePos;
+        ourMaterial.mainTextureOffset = facePos;
         cardMeshRenderer.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
     }
     void OnDestroy()

@@ -151,11 +151,9 @@ public class AnimationSegment{
 		if (curSection == controlPoints.Count-3){
 			curT = 1;
 		}
-		// These blends are not the usual midpoints, so sections do not start at the previous
-		// section's end.
-		Vector3 p0 = 0.5f * controlPoints[curSection] + controlPoints[curSection+1];
+		Vector3 p0 = 0.5f * (controlPoints[curSection] + controlPoints[curSection+1]);
 		Vector3 p1 = controlPoints[curSection+1];
-		Vector3 p2 = 0.5f * controlPoints[curSection+1] + controlPoints[curSection+2];
+		Vector3 p2 = 0.5f * (controlPoints[curSection+1] + controlPoints[curSection+2]);
 		return (QuadraticHelper(p0, p1, p2, curT));
 	}
 

@@ -327,6 +327,8 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                     transform.position = posStart;
                     if (AutoOpen == false && MoveToPlayer == true)
                         player.GetComponent<PlayerController>().LockMovement = false;
+                    if (AutoOpen == true)
+                        IsClosing = false;
 
                     endPs.Stop();
                     currentAniState = BookAnimationStates.Still;

@@ -65,6 +65,7 @@ public class BookCamera : MonoBehaviour {
 		if (BookCameras.Contains(gameObject)) {
 			BookCameras.Remove(gameObject);
 		}
+		Destroy(renderTexture);
 	}
 
 	public void SetBlank(bool show, bool isLeft = false) {

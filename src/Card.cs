@@ -453,15 +453,15 @@ public class Card : MonoBehaviour, IVisualMessageTarget
             if(IsFaceCard())
             {
                 // Each card gets its own material copies because texture offsets and blend values
-                // are set per card. Mesh-based cards share the array materials, since their face
-                // lives in the UVs.
+                // are set per card. Mesh-based cards share the opaque array material, since their
+                // face lives in the UVs, and fade their own copy of the transparent one.
                 cardSizeMaterial = new Material(faceCardMaterials[((int)suit)]);
                 opaqueCardSizeMaterial = new Material(opaqueFaceCardMaterials[((int)suit)]);
             }else{
                 cardSizeMaterial = new Material(suitMaterials[((int)suit)]);
                 opaqueCardSizeMaterial = new Material(opaqueSuitMaterials[((int)suit)]);            }
         } else {
-            cardSizeMaterial = suitMaterials[((int)suit)];
+            cardSizeMaterial = new Material(suitMaterials[((int)suit)]);
             opaqueCardSizeMaterial = opaqueSuitMaterials[((int)suit)];
         }
 
@@ -1167,9 +1167,7 @@ public class Card : MonoBehaviour, IVisualMessageTarget
         else
         {
             cardSizeMaterial.SetTextureScale("_MainTex", new Vector2(1f, 1f));
-            // The mesh path assigns a fresh copy of the transparent material each time it is
-            // called.
-            cardMeshRenderer.material = new Material(cardSizeMaterial);
+            cardMeshRenderer.material = cardSizeMaterial;
         }
     }
 }

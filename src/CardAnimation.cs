@@ -17,6 +17,7 @@ public class CardAnimation {
 	CardStack cs;
 
 	List<Card> cards;
+	List<Vector3> startPoints;
 	Deck deck;
 
 	bool isFinished;
@@ -40,11 +41,12 @@ public class CardAnimation {
 			if(updateStackPosition){
 				// Stack positions are refreshed every frame and written into endPoint, so a
 				// cancelled drag still lands if the stack moves; each card follows the straight
-				// line toward its own slot.
+				// line from where it started toward its own slot.
 				cards[0].GetCardStack().UpdateCardPositions();
 				Quaternion rot =  segments [0].GetRotation (curPos);
 				foreach (Card c in cards) {
 					Vector3 stackPos = c.GetStackPosition();
+					segments [0].startPoint = startPoints [cards.IndexOf (c)];
 					segments [0].endPoint = stackPos;
 					Vector3 position = segments [0].GetPoint (curPos);
 					c.transform.position = position;
@@ -246,8 +248,10 @@ public class CardAnimation {
 	public void StartMoveCancelAnimation(List<Card> _cards){
 		
 		cards = new List<Card> (_cards);
+		startPoints = new List<Vector3> ();
 		foreach (Card c in cards) {
 			c.IsAnimating = true;
+			startPoints.Add (c.transform.position);
 		}
 
 		Vector3 cp2 = _cards [0].GetStackPosition ();

@@ -93,10 +93,9 @@ public class Deck : MonoBehaviour, IDPADTarget, IVisualMessageTarget {
 		if (seed != 0) {
 			UnityEngine.Random.seed = seed;
 		}
-		// k is drawn from the whole list, not from i onward, so orders are not equally likely; a
-		// fixed seed still gives the same order each time.
+		// A fixed seed gives the same order each time.
 		for (int i = 0; i < containedCards.Count; ++i) {
-			int k = UnityEngine.Random.Range(0, containedCards.Count);
+			int k = UnityEngine.Random.Range(i, containedCards.Count);
 			Card stash = containedCards[k];
 			containedCards[k] = containedCards[i];
 			containedCards[i] = stash;

@@ -100,7 +100,7 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 		}
 		switch (actionType) {
 		case GameActionType.Reset:
-			if (highlightAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.6f) {
+			if (highlightAnimator.GetCurrentAnimatorStateInfo(0).IsName("Open") && highlightAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.6f) {
 				// A standing player is sent to targetTeleport with the game set inactive;
 				// otherwise the game is reset.
 				if (pc.IsStanding()) {

@@ -43,13 +43,13 @@ public class Foundation : CardStack, IVisualMessageTarget {
 	}
 
 	/// <summary>
-	/// Only single cards are accepted, and an empty pile takes only an Ace.
+	/// Only single cards are accepted, and an empty pile takes only its start value.
 	/// </summary>
 	public override bool CanAddCard(List<Card> newCards) {
 		if (newCards != null && newCards.Count == 1) {
 			Card potentialCard = newCards[0];
 			if (cards.Count == 0) {
-				if (potentialCard.GetValue() == Card.Value.Ace) {
+				if (potentialCard.GetValue() == startValue) {
 					return true;
 				} else {
 					return false;

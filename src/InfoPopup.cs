@@ -55,7 +55,9 @@ public class InfoPopup : MonoBehaviour
 			}
 		}
 
-		if (Input.GetKeyDown (KeyCode.Return)) {
+		// One Return advances only one popup, even when the next one updates later this frame.
+		if (Input.GetKeyDown (KeyCode.Return) && returnFrame != Time.frameCount) {
+			returnFrame = Time.frameCount;
 			OnContinue ();
 		}
 	}
@@ -132,6 +134,7 @@ public class InfoPopup : MonoBehaviour
 	/// dismissed.
 	/// </summary>
 	private static Stack<InfoPopup> activePopups = new Stack<InfoPopup> ();
+	private static int returnFrame = -1;
 
 	public bool IsActivePopup ()
 	{

@@ -28,9 +28,9 @@ public class PageInteraction : MonoBehaviour
             if ( hit.transform != null )
             {
 
-                // The book is cached on first hit and kept until the ray misses, so moving
-                // straight from one book to another keeps the first book.
-                if ( hitBook == null )
+                // The book is cached on first hit and looked up again when the ray reaches
+                // another book.
+                if ( hitBook == null || hit.transform.parent != hitBook.transform )
                 {
                     // Page colliders must sit directly under the object carrying the Book
                     // component.

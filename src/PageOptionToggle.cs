@@ -321,9 +321,8 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
 
                         play.GetComponent<PlayerBookController>().journalBook.CloseBook();
 
-                        // hasConfirmed stays true here, so another select without looking away
-                        // resets again with no prompt.
                         label.text = Localization.Get(textKey);
+                        hasConfirmed = false;
                     }
                     else
                     {
@@ -431,6 +430,7 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
                         }
 
                         label.text = Localization.Get(textKey);
+                        hasConfirmed = false;
                     }
                     else
                     {

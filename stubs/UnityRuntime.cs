@@ -15,6 +15,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         internal static float levelLoadTime;
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+        public static int frameCount { get { return UnityHost.FrameCount; } }
     }
 
     public class YieldInstruction { }

@@ -193,6 +193,8 @@ public class TableTests
         Assert.False(foundation.CanAddCard(Cards(klondike, "2h", "ac")));
 
         CardGame spider = Bare("Spider");
+        Assert.False(spider.foundations[2].CanAddCard(Cards(spider, "ad")));
+        Assert.True(spider.foundations[2].CanAddCard(Cards(spider, "kd")));
         spider.foundations[2].AddCard(Find(spider, "kd"));
         spider.piles[4].AddCard(Find(spider, "qd"));
         spider.piles[5].AddCard(Find(spider, "qh"));
