@@ -175,7 +175,7 @@ public class HandController : MonoBehaviour {
 
             foreach (Renderer r in meshRenderers)
             {
-            fadeMaterials.Add(r.sharedMaterial);
+            fadeMaterials.Add(r.material);
             }
         
     }

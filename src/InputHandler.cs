@@ -13,8 +13,8 @@ using UnityEngine.EventSystems;
 [RequireComponent(typeof(XboxContManager))]
 public class InputHandler : MonoBehaviour {
     /// <summary>
-    /// Set on Awake and OnEnable and cleared on OnDestroy, so it tracks the most recently enabled
-    /// handler.
+    /// Set on Awake and OnEnable and cleared when that handler is destroyed, so it tracks the most
+    /// recently enabled handler.
     /// </summary>
     public static InputHandler Instance;
 
@@ -214,7 +214,9 @@ public class InputHandler : MonoBehaviour {
     }
 
     void OnDestroy() {
-        Instance = null;
+        if (Instance == this) {
+            Instance = null;
+        }
     }
 
     // Track Cursor or Mouse position
@@ -324,6 +326,7 @@ public class InputHandler : MonoBehaviour {
                            x.LookOff();
                        });
                 }
+                selectedGameObject = null;
 
                 cursor.transform.forward = -viewpoint.transform.forward;
                 cursor.transform.position = viewpoint.transform.position + viewpoint.transform.forward.normalized * 3.0f;
@@ -392,13 +395,13 @@ public class InputHandler : MonoBehaviour {
 
             }
             else {
-                if (selectedGameObject != null) { // Lost what we're looking at
-                    ExecuteEvents.Execute<IVisualMessageTarget>(selectedGameObject, null,
+                if (mouseGameObject != null) { // Lost what we're looking at
+                    ExecuteEvents.Execute<IVisualMessageTarget>(mouseGameObject, null,
                        (x, y) => {
                            x.LookOff();
                        });
                 }
-                selectedGameObject = null;
+                mouseGameObject = null;
             }
         }
     }
@@ -853,6 +856,7 @@ public class InputHandler : MonoBehaviour {
                        x.LookOff();
                    });
             }
+            selectedGameObject = null;
 
             Vector3 start = currentHand.transform.position;
             // With nothing hit, a fixed 1 unit stub is drawn from the hand.
@@ -901,7 +905,7 @@ public class InputHandler : MonoBehaviour {
         if (OculusModeController.UseHandControllers()) {
             // Track movement of laser transform
             if (inputDisabled
-                || (OculusModeController.VROutOfRange && !OculusModeController.IsVRActive())
+                || OculusModeController.VROutOfRange
                 || playerController.isAdjustingHeight) {
                 return;
             }

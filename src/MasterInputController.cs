@@ -49,7 +49,7 @@ public class MasterInputController : MonoBehaviour {
 
     // A single press waits out doubleClickDuration (0.5 s) before counting as a click; a second
     // press inside that time counts as a double click and no single click is set.
-    if ( GvrController.AppButtonDown || Input.GetKeyDown(KeyCode.A) )
+    if ( GvrController.AppButtonDown )
     {
         // Press at t=0 sets 0.5; another at t=0.3 finds 0.2 left, so it is a double click.
         if( daydreamAppButtonClickTimer > 0f )

@@ -96,6 +96,9 @@ public class OculusModeController : MonoBehaviour {
 
 	void OnDestroy() {
 		SteamVR_Utils.Event.Remove("device_connected", OnDeviceConnected);
+		if (OVRManager.display != null) {
+			OVRManager.display.RecenteredPose -= OnRecalibrate;
+		}
 
 	}
 
@@ -104,6 +107,7 @@ public class OculusModeController : MonoBehaviour {
 	void Start () {
 
 		DetectHandControllers ();
+		StartCoroutine (EventRegisterDelay ());
 
 	}
 
@@ -228,10 +232,10 @@ public class OculusModeController : MonoBehaviour {
 				RecalibrateVR ();
 
 				// Subscribes OnRecalibrate so stand warnings reset whenever the headset recentres;
-				// this branch runs only on a change to Oculus, but a repeat switch back would
-				// subscribe again.
+				// an earlier subscription is dropped first, so a switch back does not add another.
+				OVRManager.display.RecenteredPose -= OnRecalibrate;
 				OVRManager.display.RecenteredPose += OnRecalibrate;
-			} else if ((!daydreamActive || firstRun) && forceDaydream) {
+			} else if ((!daydreamActive || firstRun) && forceDaydream && !oculusMode && !forceOculus) {
 
 				activeCameraRig = daydreamCameraRig;
 				daydreamCameraRig.SetActive (true);
@@ -368,11 +372,10 @@ public class OculusModeController : MonoBehaviour {
 
 		openVRHands.SetActive (true);
 
-		// An index of -1 means no controller for that hand; if only one side is -1, that index is
-		// still used to read Connected.
+		// An index of -1 means no controller for that hand, and that side's Connected is not read.
 		if (MasterInputController.GetIndexRight () != -1 || MasterInputController.GetIndexLeft () != -1) {
 
-			if (steamControls.Connected [MasterInputController.GetIndexRight ()] || steamControls.Connected [MasterInputController.GetIndexLeft ()]) {
+			if ((MasterInputController.GetIndexRight () != -1 && steamControls.Connected [MasterInputController.GetIndexRight ()]) || (MasterInputController.GetIndexLeft () != -1 && steamControls.Connected [MasterInputController.GetIndexLeft ()])) {
 
 				handsDetected = true;
 
@@ -380,7 +383,7 @@ public class OculusModeController : MonoBehaviour {
 			}
 
 			// Hand preference is set to right when the right controller reports connected.
-			InputHandler.Instance.SetHandPreference (steamControls.Connected [MasterInputController.GetIndexRight ()]);
+			InputHandler.Instance.SetHandPreference (MasterInputController.GetIndexRight () != -1 && steamControls.Connected [MasterInputController.GetIndexRight ()]);
 		} 
 
 		handControllersConnected = handsDetected;
@@ -432,16 +435,13 @@ public class OculusModeController : MonoBehaviour {
 		viveRootCurrentHeight = viveRootObject.transform.localPosition.y;
 	}
 
-	/// <summary>
-	/// Does not update viveRootCurrentHeight, so the limit checks use the old height until the next
-	/// step.
-	/// </summary>
 	public void ResetViveRootHeight() {
 		viveRootObject.transform.localPosition = new Vector3 (viveRootObject.transform.localPosition.x, viveRootStartingHeight, viveRootObject.transform.localPosition.z);
+		viveRootCurrentHeight = viveRootStartingHeight;
 	}
 
 	/// <summary>
-	/// Clamps to 0.1..1.2, but viveRootCurrentHeight is not updated here either.
+	/// Clamps to 0.1..1.2.
 	/// </summary>
 	public void SetViveRootHeight (float newHeightAmount) {
 
@@ -453,6 +453,7 @@ public class OculusModeController : MonoBehaviour {
 		}
 
 		viveRootObject.transform.localPosition = new Vector3 (viveRootObject.transform.localPosition.x, newHeightAmount, viveRootObject.transform.localPosition.z);
+		viveRootCurrentHeight = newHeightAmount;
 
 	}
 

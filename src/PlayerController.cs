@@ -317,7 +317,6 @@ public class PlayerController : MonoBehaviour
     {
         foreach (TeleportArea area in TeleportArea.Teleports)
         {
-            // Areas of scenes that have been unloaded stay in the list.
             if (area == null)
             {
                 continue;

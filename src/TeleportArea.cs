@@ -30,7 +30,7 @@ public class TeleportArea : MonoBehaviour, IEventSystemHandler, IVisualMessageTa
     private float leavesRadius;
 
     /// <summary>
-    /// Entries are never removed, so destroyed spots stay listed across scene loads.
+    /// A spot leaves the list when it is destroyed.
     /// </summary>
     public static List<TeleportArea> Teleports = new List<TeleportArea>();
 
@@ -84,6 +84,11 @@ public class TeleportArea : MonoBehaviour, IEventSystemHandler, IVisualMessageTa
     void Start()
     {
         player = GameObject.FindGameObjectWithTag(Tags.Player).GetComponent<PlayerController>();
+    }
+
+    void OnDestroy()
+    {
+        Teleports.Remove(this);
     }
 
     public void ActivateTeleport()

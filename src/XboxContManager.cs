@@ -132,6 +132,8 @@ public class XboxContManager : MonoBehaviour
         btn_Stand = Stand;
         btn_ObjectInteract = ObjectInteract;
         btn_ReticuleToggle = ReticuleToggle;
+        btn_Option = Option;
+        btn_BookToggle = BookToggle;
         btn_PageLeft = PageLeft;
         btn_PageRight = PageRight;
         #endregion

@@ -27,7 +27,8 @@ public class JournalTests
     {
         Play.IntoMainScene();
 
-        string shown = Play.Run("aim Letter", "click", "wait 6", "show");
+        Assert.Contains("Clue Letter glows", Play.Run("aim Letter", "aim HUD", "aim Letter", "show"));
+        string shown = Play.Run("click", "wait 6", "show");
 
         Assert.True(PlayerData.IsClueUnlocked("Letter"));
         Assert.Contains("A letter, folded", shown);

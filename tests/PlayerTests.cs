@@ -53,6 +53,7 @@ public class PlayerTests
         Play.IntoMainScene();
         Play.Run("aim FreeCell/TeleportArea", "click", "wait 3");
         Assert.True(Play.Player.IsSitting());
+        Assert.DoesNotContain("Book Journal", Play.Run("key A", "wait 0.1", "key A", "wait 3", "show"));
 
         Play.Run("key Space", "wait 2");
 
