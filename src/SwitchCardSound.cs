@@ -5,6 +5,7 @@ public class SwitchCardSound : MonoBehaviour
     AudioSource cardSound;
     public AudioClip[] cardSounds;
     int soundID;
+    bool played;
 	// Use this for initialization
 	void Start ()
     {
@@ -16,7 +17,7 @@ public class SwitchCardSound : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        if (cardSound.time != 0)                                                                            // switch the pitch and volume before the card sound is finished
+        if (played && !cardSound.isPlaying)                                                                 // switch the pitch and volume once the card sound is finished
         {
             soundID = SwitchSound();                                                                        // this randomly chooses a sound clip
             cardSound.pitch = Random.Range(0.8f, 1.5f);                                                     // and picks a new pitch
@@ -24,6 +25,7 @@ public class SwitchCardSound : MonoBehaviour
             cardSound.volume = Random.Range(0.8f, 1.4f);                                                    // and a new volume
             cardSound.clip = cardSounds[soundID];                                                           // and switches out the audio clip
         }
+        played = cardSound.isPlaying;
 	    
 	}
 

@@ -8,7 +8,7 @@ public class HouseTests
     // Into the house with the same random draws each run: the same deals, winds and candles.
     static void IntoTheHouse()
     {
-        UnityEngine.Random.seed = 3;
+        UnityEngine.Random.seed = 4;
         Play.IntoMainScene();
     }
 
@@ -68,6 +68,21 @@ public class HouseTests
         Assert.Contains("[audio] Footsteps: one-shot RugStep", steps);
 
         Assert.Contains("Footsteps: wood", Play.Run("wait 2", "release s", "show"));
+    }
+
+    [Fact]
+    public void TheCardShuffleByTheStartPlaysOutWithOneClipAndPitch()
+    {
+        IntoTheHouse();
+        AudioSource shuffle = GameObject.Find("CardShuffle").GetComponent<AudioSource>();
+        Play.Run("hold s", "wait 1", "release s", "hold w", "wait 1", "release w");
+        Assert.True(shuffle.isPlaying);
+        AudioClip clip = shuffle.clip;
+        float pitch = shuffle.pitch;
+
+        Play.Run("wait 0.5");
+        Assert.Same(clip, shuffle.clip);
+        Assert.Equal(pitch, shuffle.pitch);
     }
 
     [Fact]
