@@ -27,8 +27,8 @@ public class CreakController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // playsteps is set before the coroutine starts and cleared only after its wait, so at most
-        // one creak cycle runs at once.
+        // playsteps is set before the coroutine starts and cleared after its wait, or at once while
+        // the source still plays, so at most one creak cycle runs at once.
         if (IsPlayerMoving())
         {
             playsteps = true;
@@ -67,14 +67,14 @@ public class CreakController : MonoBehaviour
                 {
                     as_Creaks.clip = creakClip[c];                                      // play a new sound
                 }
-                else as_Creaks.clip = creakClip[c/2];                                   // else play a different sound
+                else as_Creaks.clip = creakClip[(c + 1) % creakClip.Length];            // else play a different sound
 
                 as_Creaks.PlayOneShot(as_Creaks.clip);                                  // play the sound
 
                 // m_WalkingInterval sets the gap to the next possible creak, whatever the clip
                 // length.
                 yield return new WaitForSeconds(m_WalkingInterval);                     // wait until it finishes before picking a new sound
-                playsteps = false;
             }
+            playsteps = false;
     }    
 }

@@ -104,8 +104,8 @@ public class Footsteps : MonoBehaviour
 	IEnumerator PlayFootsteps (AudioClip[] footstepClip) 
     {
 
-        // If the source is still playing, playsteps is never reset and steps stop until it
-        // finishes.
+        // While the source is still playing, playsteps is reset at once and the next frame tries
+        // again.
         if (footsteps.isPlaying == false) 
         { 
             int inputIndex = Random.Range(0, footstepClip.Length);
@@ -131,7 +131,7 @@ public class Footsteps : MonoBehaviour
             footsteps.PlayOneShot(footsteps.clip);
         
 	        yield return new WaitForSeconds(m_WalkingInterval);
-            playsteps = false;
 		}
+        playsteps = false;
 	}
 }

@@ -68,6 +68,14 @@ public class HouseTests
         Assert.Contains("[audio] Footsteps: one-shot RugStep", steps);
 
         Assert.Contains("Footsteps: wood", Play.Run("wait 2", "release s", "show"));
+
+        // A step or creak due while its source still sounds waits for it, then plays.
+        Play.Run("wait 3");
+        GameObject.Find("Footsteps").GetComponent<AudioSource>().Play();
+        GameObject.Find("Creaks").GetComponent<AudioSource>().Play();
+        steps = Heard("hold w", "wait 2", "release w");
+        Assert.Contains("[audio] Footsteps: one-shot", steps);
+        Assert.Contains("[audio] Creaks: one-shot", steps);
     }
 
     [Fact]
