@@ -62,8 +62,9 @@ public class CurtainSetUp : MonoBehaviour {
     void BlowCurtains() {
 		if (blow) {
 			// Step grows with how far the current z acceleration has gone relative to the target:
-			// at current z equal to target z the step is doubled; a target z of 0 divides by zero.
-			cloth.externalAcceleration = Vector3.MoveTowards (cloth.externalAcceleration, targetAccel+ playerInfluence, smooth * (1+ cloth.externalAcceleration.z/targetAccel.z) *Time.deltaTime);
+			// at current z equal to target z the step is doubled; a target z of 0 keeps the plain
+			// smooth step.
+			cloth.externalAcceleration = Vector3.MoveTowards (cloth.externalAcceleration, targetAccel+ playerInfluence, smooth * (targetAccel.z != 0 ? 1+ cloth.externalAcceleration.z/targetAccel.z : 1) *Time.deltaTime);
 			cloth.randomAcceleration = Vector3.MoveTowards (cloth.randomAcceleration, targetRand, smooth * Time.deltaTime);
 		
 		} else {

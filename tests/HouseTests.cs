@@ -172,6 +172,11 @@ public class HouseTests
         Assert.Contains("CurtainSound (CurtainRings", shown);
 
         Assert.Contains("[snapshot] : CurtainLoopOn", Heard("hold s", "wait 1", "release s"));
+
+        // With the wind only along x, the touchable curtain still sways.
+        Curtain curtain = UnityEngine.Object.FindObjectOfType<CurtainManager>().curtains[0];
+        curtain.forceMin.z = curtain.forceMax.z = 0;
+        Assert.DoesNotContain("NaN", Heard("wait 5", "hold w", "wait 1", "release w", "show"));
     }
 
     [Fact]
