@@ -5,10 +5,11 @@ using System.Collections.Generic;
 public class MoveFurnitureSound : MonoBehaviour
 {
     List<AudioSource> movingSounds = new List<AudioSource>();
-    private int currentSource;
+    private int currentSource = -1;
     private int nextSource;
 
     private bool playSounds;
+    private bool crossfading;
 	// Use this for initialization
 	void Start ()
     {
@@ -23,10 +24,9 @@ public class MoveFurnitureSound : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        if (playSounds)
+        if (playSounds && !crossfading)
         {
-            // A new coroutine starts on each frame that playSounds is true, so several waits can
-            // run side by side.
+            // A new coroutine starts once the last one has ended, so one wait runs at a time.
             StartCoroutine(SoundLoopCrossfade());
         }
 
@@ -40,15 +40,14 @@ public class MoveFurnitureSound : MonoBehaviour
 
     IEnumerator SoundLoopCrossfade()
     {
+        crossfading = true;
         Debug.Log(currentSource);
 
-        // currentSource 0 marks a fresh start; StopSound resets it, and the first pick plays its
+        // currentSource -1 marks a fresh start; StopSound resets it, and the first pick plays its
         // clip directly.
-        if (currentSource == 0)
+        if (currentSource == -1)
         {
-            // The int Random.Range excludes Count-1, so with four children only indices 0 to 2
-            // come up.
-            currentSource = Random.Range(0, movingSounds.Count - 1);
+            currentSource = Random.Range(0, movingSounds.Count);
             if (!movingSounds[currentSource].isPlaying)
             {
                 movingSounds[currentSource].Play();
@@ -59,7 +58,7 @@ public class MoveFurnitureSound : MonoBehaviour
             // The next clip starts halfway through the current one, e.g. a 4 s clip hands over
             // after 2 s.
             float timeToStart = movingSounds[currentSource].clip.length / 2;
-            nextSource = Random.Range(0, movingSounds.Count - 1);
+            nextSource = Random.Range(0, movingSounds.Count);
 
             if (nextSource != currentSource)
             {
@@ -77,6 +76,7 @@ public class MoveFurnitureSound : MonoBehaviour
                 movingSounds[currentSource].PlayOneShot(movingSounds[currentSource].clip);
             }
         }       
+        crossfading = false;
     }
 
     public void StartSound()
@@ -86,7 +86,9 @@ public class MoveFurnitureSound : MonoBehaviour
 
     public void StopSound()
     {
-        currentSource = 0;
+        StopAllCoroutines();
+        crossfading = false;
+        currentSource = -1;
         playSounds = false;
     }
 }

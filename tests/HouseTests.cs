@@ -180,6 +180,15 @@ public class HouseTests
     }
 
     [Fact]
+    public void TheYKeyScrapesTheChairOneSoundAtATimeUntilTheUKey()
+    {
+        IntoTheHouse();
+        Assert.InRange(Heard("key Y", "wait 2").Split("[audio] Scrape").Length - 1, 1, 4);
+        Assert.DoesNotContain("[audio] Scrape", Heard("key U", "wait 2"));
+        Assert.Empty(UnityHost.Errors);
+    }
+
+    [Fact]
     public void TheRavenFliesOffWhenThePlayerComesNearAndItsFlightBlowsOutACandle()
     {
         IntoTheHouse();
