@@ -60,10 +60,13 @@ public class PlayingCardsSoundController : MonoBehaviour
     {
         // Fades over 2 s to the snapshot holding the extra music layer.
         extraMusicLayer.TransitionTo(2.0f);                                                    // transition into the new music mix
-        // sitPlayed is set only while startSound is silent; while it plays, the transition repeats
-        // every frame.
+        // The sit-down sound plays and sitPlayed is set only while startSound is silent; while it
+        // plays, the transition repeats every frame.
         if (!startSound.isPlaying)
+        {
+            startSound.Play();                                                      // play the sit-down sound
             sitPlayed = true;                                                       // only if it isnt already playing
+        }
     }
 
     bool IsEndReadyToPlay()
@@ -84,6 +87,9 @@ public class PlayingCardsSoundController : MonoBehaviour
     {
         regularMusicLayer.TransitionTo(2.0f);
         if (!endSound.isPlaying)
+        {
+            endSound.Play();
             standPlayed = true;
+        }
     }
 }

@@ -149,8 +149,12 @@ public class HouseTests
     public void SittingAddsTheCardRoomMusicLayerAndTheNKeyBringsBackTheMainTheme()
     {
         IntoTheHouse();
-        Assert.Contains("mix CardsLayer", Play.Run("aim Yukon/TeleportArea", "click", "wait 5", "show"));
-        Assert.Contains("mix MusicRegular", Play.Run("key Space", "wait 3", "show"));
+        string sat = Heard("aim Yukon/TeleportArea", "click", "wait 5", "show");
+        Assert.Contains("mix CardsLayer", sat);
+        Assert.Contains("[audio] SitDownSound: play", sat);
+        string stood = Heard("key Space", "wait 3", "show");
+        Assert.Contains("mix MusicRegular", stood);
+        Assert.Contains("[audio] StandUpSound: play", stood);
         Assert.Contains("mix Calm", Play.Run("key N", "show"));
     }
 
