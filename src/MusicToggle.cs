@@ -26,8 +26,8 @@ public class MusicToggle : MonoBehaviour
         {
             orch.Stop();                                                // make sure the other track is already stopped
             // Both tracks get the same scheduled time so piano and violin begin together.
-            piano.PlayScheduled(Time.time + 1f);                        // and play piano and violin together 1 second into the future (this is to sync up the audio time for Google Cadboards async audio)
-            violin.PlayScheduled(Time.time + 1f);
+            piano.PlayScheduled(AudioSettings.dspTime + 1f);            // and play piano and violin together 1 second into the future (this is to sync up the audio time for Google Cadboards async audio)
+            violin.PlayScheduled(AudioSettings.dspTime + 1f);
         }
     }
 }

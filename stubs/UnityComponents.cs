@@ -320,6 +320,12 @@ namespace UnityEngine
     }
 
     // ---- audio ----
+    // The audio clock runs with the frames here.
+    public static class AudioSettings
+    {
+        public static double dspTime { get { return Time.time; } }
+    }
+
     public class AudioClip : Object
     {
         public float length = 1;
@@ -364,8 +370,8 @@ namespace UnityEngine
             get { return (int)(time * (clip != null ? clip.frequency : 44100)); }
             set { time = value / (float)(clip != null ? clip.frequency : 44100); }
         }
-        // Starts at the given Time.time.
-        public void PlayScheduled(double at) { PlayDelayed((float)(at - Time.time)); }
+        // Starts at the given time of the audio clock, AudioSettings.dspTime.
+        public void PlayScheduled(double at) { PlayDelayed((float)(at - AudioSettings.dspTime)); }
         public void PlayDelayed(float delay)
         {
             Play();
