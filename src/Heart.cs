@@ -24,13 +24,13 @@ public class Heart : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
 
     public void LookOn()
     {
+        StopAllCoroutines();
         audioSource.volume = maxVolume;
     }
 
     public void LookOff()
     {
-        // Each look-off starts its own delayed reset. A reset started earlier can lower the volume
-        // after a new look-on.
+        // Each look-off starts its own delayed reset; a look-on stops any reset still waiting.
         StartCoroutine(ChangeVolume(1.5f, startVolume));
     }
 

@@ -64,6 +64,7 @@ public class LargeObjectPush : MonoBehaviour, IPlayerTouchTarget, ISeatMessageTa
 
 	public void OnSit()
 	{
+		StopAllCoroutines();
 		sitting = true;
 		// Zero the velocity before going kinematic so a sliding object stops dead under the seated
 		// player.

@@ -34,8 +34,7 @@ public class TreesRustle : MonoBehaviour
     {    
         if (currentSource == 0)
         {
-            // The int Random.Range excludes Count-1, so the last child is never chosen.
-            currentSource = UnityEngine.Random.Range(0, movingSounds.Count - 1);
+            currentSource = UnityEngine.Random.Range(0, movingSounds.Count);
             if (!movingSounds[currentSource].isPlaying)
             {
                 movingSounds[currentSource].Play();
