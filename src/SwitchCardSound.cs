@@ -34,9 +34,7 @@ public class SwitchCardSound : MonoBehaviour
         int c = Random.Range(0, cardSounds.Length);                                         // pick a clip from a random array
         if (c == soundID)                                                                   // if the clip that we get is the same as last time
         {
-            // Integer division: a repeat of 3 becomes 1 and 1 becomes 0, but a repeat of 0 stays
-            // 0.
-            c = c/2;                                                                        // switch up the order in the array by dividing by 2. This is not a surefire way to pick two sounds but in the case of yardsounds is very effective and saves processing power!
+            c = (c + 1) % cardSounds.Length;                                                // switch up the order in the array by taking the next clip, after the last the first
             return c;                                                                       // and return the result
         }
         else return c;                                                                      // if the sounds are good return the result
