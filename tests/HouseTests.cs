@@ -8,7 +8,7 @@ public class HouseTests
     // Into the house with the same random draws each run: the same deals, winds and candles.
     static void IntoTheHouse()
     {
-        UnityEngine.Random.seed = 3;
+        UnityEngine.Random.seed = 4;
         Play.IntoMainScene();
     }
 
@@ -68,6 +68,29 @@ public class HouseTests
         Assert.Contains("[audio] Footsteps: one-shot RugStep", steps);
 
         Assert.Contains("Footsteps: wood", Play.Run("wait 2", "release s", "show"));
+
+        // A step or creak due while its source still sounds waits for it, then plays.
+        Play.Run("wait 3");
+        GameObject.Find("Footsteps").GetComponent<AudioSource>().Play();
+        GameObject.Find("Creaks").GetComponent<AudioSource>().Play();
+        steps = Heard("hold w", "wait 2", "release w");
+        Assert.Contains("[audio] Footsteps: one-shot", steps);
+        Assert.Contains("[audio] Creaks: one-shot", steps);
+    }
+
+    [Fact]
+    public void TheCardShuffleByTheStartPlaysOutWithOneClipAndPitch()
+    {
+        IntoTheHouse();
+        AudioSource shuffle = GameObject.Find("CardShuffle").GetComponent<AudioSource>();
+        Play.Run("hold s", "wait 1", "release s", "hold w", "wait 1", "release w");
+        Assert.True(shuffle.isPlaying);
+        AudioClip clip = shuffle.clip;
+        float pitch = shuffle.pitch;
+
+        Play.Run("wait 0.5");
+        Assert.Same(clip, shuffle.clip);
+        Assert.Equal(pitch, shuffle.pitch);
     }
 
     [Fact]
@@ -126,8 +149,12 @@ public class HouseTests
     public void SittingAddsTheCardRoomMusicLayerAndTheNKeyBringsBackTheMainTheme()
     {
         IntoTheHouse();
-        Assert.Contains("mix CardsLayer", Play.Run("aim Yukon/TeleportArea", "click", "wait 5", "show"));
-        Assert.Contains("mix MusicRegular", Play.Run("key Space", "wait 3", "show"));
+        string sat = Heard("aim Yukon/TeleportArea", "click", "wait 5", "show");
+        Assert.Contains("mix CardsLayer", sat);
+        Assert.Contains("[audio] SitDownSound: play", sat);
+        string stood = Heard("key Space", "wait 3", "show");
+        Assert.Contains("mix MusicRegular", stood);
+        Assert.Contains("[audio] StandUpSound: play", stood);
         Assert.Contains("mix Calm", Play.Run("key N", "show"));
     }
 
@@ -149,6 +176,20 @@ public class HouseTests
         Assert.Contains("CurtainSound (CurtainRings", shown);
 
         Assert.Contains("[snapshot] : CurtainLoopOn", Heard("hold s", "wait 1", "release s"));
+
+        // With the wind only along x, the touchable curtain still sways.
+        Curtain curtain = UnityEngine.Object.FindObjectOfType<CurtainManager>().curtains[0];
+        curtain.forceMin.z = curtain.forceMax.z = 0;
+        Assert.DoesNotContain("NaN", Heard("wait 5", "hold w", "wait 1", "release w", "show"));
+    }
+
+    [Fact]
+    public void TheYKeyScrapesTheChairOneSoundAtATimeUntilTheUKey()
+    {
+        IntoTheHouse();
+        Assert.InRange(Heard("key Y", "wait 2").Split("[audio] Scrape").Length - 1, 1, 4);
+        Assert.DoesNotContain("[audio] Scrape", Heard("key U", "wait 2"));
+        Assert.Empty(UnityHost.Errors);
     }
 
     [Fact]
