@@ -65,7 +65,7 @@ public class LevelController : MonoBehaviour {
 		//doesnt exisit create one
 		if(player == null)
 		{
-			player = (GameObject)Instantiate(playerPrefab);
+			player = Instantiate(playerPrefab);
 			StartCoroutine(ShowLightshafts());
 		}
 		//initial lighshafts hide
