@@ -16,8 +16,7 @@ public class MoveFurnitureSound : MonoBehaviour
         // Every child is added, so each one needs an AudioSource.
         for (int i = 0; i < gameObject.transform.childCount; i++)
         {
-            AudioSource obj = gameObject.transform.GetChild(i).gameObject.GetComponent<AudioSource>();
-            movingSounds.Add(obj);
+            movingSounds.Add(gameObject.transform.GetChild(i).gameObject.GetComponent<AudioSource>());
         }
 	}
 	

@@ -15,8 +15,7 @@ public class TreesRustle : MonoBehaviour
     {
         for (int i = 0; i < gameObject.transform.childCount; i++)
         {
-            AudioSource obj = gameObject.transform.GetChild(i).gameObject.GetComponent<AudioSource>();
-            movingSounds.Add(obj);
+            movingSounds.Add(gameObject.transform.GetChild(i).gameObject.GetComponent<AudioSource>());
         }
 
         // Started once from Start; with currentSource 0 it plays one randomly chosen child and
