@@ -58,10 +58,10 @@ public class CreakController : MonoBehaviour
             if(!as_Creaks.isPlaying)                                                    // check if the player is already creaking
             {
                 int c = Random.Range(0, creakClip.Length);                              // if not pick a random sound from our 3 step sounds
-                float d = Random.Range(0.95f, 1.3f);                                     // change the pitch
-                float v = Random.Range(0.3f, 0.6f);                                      // softly change the volume
-                as_Creaks.pitch = d;                                                    // switch the pitch
-                as_Creaks.volume = v;                                                   // switch the volume
+                float randPitch = Random.Range(0.95f, 1.3f);                             // change the pitch
+                float randVol = Random.Range(0.3f, 0.6f);                                // softly change the volume
+                as_Creaks.pitch = randPitch;                                            // switch the pitch
+                as_Creaks.volume = randVol;                                             // switch the volume
 
                 if (as_Creaks.clip != creakClip[c])                                     // make sure the sound is not the same as the last sound
                 {
