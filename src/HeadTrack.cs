@@ -15,9 +15,9 @@ public class HeadTrack : MonoBehaviour {
     void Update()
     {
         //get the planar representation of the vector head -> player
-        Vector3 v = new Vector3(player.transform.position.x, 0, player.transform.position.z);
-        Vector3 forward = new Vector3(transform.position.x, 0, transform.position.z);
-        Vector3 dir = v - forward;
+        Vector3 playerPosition = new Vector3(player.transform.position.x, 0, player.transform.position.z);
+        Vector3 headPosition = new Vector3(transform.position.x, 0, transform.position.z);
+        Vector3 dir = playerPosition - headPosition;
         //get the angle between head and dir
         float angle = reverse ? Vector3.Angle(transform.forward * -1, dir) : Vector3.Angle(transform.forward, dir);
         //if player is to the right of the head, handleY animate to the right side of 360 degrees
