@@ -20,7 +20,7 @@ public class HeadTrack : MonoBehaviour {
         Vector3 dir = playerPosition - headPosition;
         //get the angle between head and dir
         float angle = reverse ? Vector3.Angle(transform.forward * -1, dir) : Vector3.Angle(transform.forward, dir);
-        //if player is to the right of the head, handleY animate to the right side of 360 degrees
+        //if player is to the right of the head, animate to the right side of 360 degrees
         if (player.transform.position.z > transform.position.z)
             angle *= -1;
 
@@ -39,7 +39,7 @@ public class HeadTrack : MonoBehaviour {
         angle = Mathf.Clamp(angle + 90, 0, 180);
 
 
-        //handleY animation goes from 0 to 1
+        //the animation goes from 0 to 1
         float normalized = (angle / 180);
 
         //use that to jump to the correct normalized time in animation
