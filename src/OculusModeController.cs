@@ -390,16 +390,16 @@ public class OculusModeController : MonoBehaviour {
 
 		// Re-enables texture swapping on every tagged cover; all BookFrontCover objects are
 		// assumed to carry DeviceTextureSwap.
-		GameObject[] objs = GameObject.FindGameObjectsWithTag ("BookFrontCover");
-		for (int i = 0; i < objs.Length; i++) {
-			objs [i].GetComponent<DeviceTextureSwap> ().enabled = true;
+		GameObject[] frontCovers = GameObject.FindGameObjectsWithTag ("BookFrontCover");
+		for (int i = 0; i < frontCovers.Length; i++) {
+			frontCovers [i].GetComponent<DeviceTextureSwap> ().enabled = true;
 		
 		}
 
-		GameObject[] objs2 = GameObject.FindGameObjectsWithTag ("TextureSwapNewGame");
-		for (int i = 0; i < objs2.Length; i++) {
+		GameObject[] newGameSwaps = GameObject.FindGameObjectsWithTag ("TextureSwapNewGame");
+		for (int i = 0; i < newGameSwaps.Length; i++) {
 
-			DeviceTextureSwap dts = objs2 [i].GetComponent<DeviceTextureSwap> ();
+			DeviceTextureSwap dts = newGameSwaps [i].GetComponent<DeviceTextureSwap> ();
 			if (dts != null) {
 				dts.enabled = true;
 
