@@ -867,9 +867,7 @@ public class InputHandler : MonoBehaviour {
 
     public Ray GetTouchRay() {
         // Raytrace to get the selected object
-        Ray ray = new Ray(currentHand.transform.position, currentHand.transform.forward);
-
-        return ray;
+        return new Ray(currentHand.transform.position, currentHand.transform.forward);
     }
 
     public void UpdateLaserPosition(Vector3 end) {

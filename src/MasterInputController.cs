@@ -251,8 +251,7 @@ public class MasterInputController : MonoBehaviour {
         int rightIndex = GetIndexRight();
 
         // Both pads are summed, so touching both can give up to double the range of one.
-        Vector2 returnTouchPad = GetSteamVRTouchPad(rightIndex) + GetSteamVRTouchPad(leftIndex);
-        return returnTouchPad;
+        return GetSteamVRTouchPad(rightIndex) + GetSteamVRTouchPad(leftIndex);
     }
 
     public static Vector2 GetSteamVRTouchPad(int index)
