@@ -110,7 +110,7 @@ public class TeleportArea : MonoBehaviour, IEventSystemHandler, IVisualMessageTa
     public void Select()
     {
         // Passes the player's standing state through so the controller decides how to place them.
-        player.GetComponent<PlayerController>().TeleportTo(this, player.IsStanding());
+        player.TeleportTo(this, player.IsStanding());
     }
 
     public void LookOn()
