@@ -34,9 +34,8 @@ public class ControllerDisconnectWarning: MonoBehaviour {
             {
                  background.gameObject.SetActive(true);
                  background.enabled = true;
-                 float alpha = iconColor.a;           
                  // Fades in at rate 1.5 and fades out faster, at rate 2.5.
-                 alpha = Mathf.Lerp(iconColor.a, 1f, Time.deltaTime * 1.5f);
+                 float alpha = Mathf.Lerp(iconColor.a, 1f, Time.deltaTime * 1.5f);
                  iconColor.a = alpha;
                  iconGraphic.color = iconColor;
                  backgroundColor.a = alpha;
@@ -44,8 +43,7 @@ public class ControllerDisconnectWarning: MonoBehaviour {
             }
             else if (iconColor.a > 0.01f)
             {
-                float alpha = iconColor.a;
-                alpha = Mathf.Lerp(iconColor.a, 0f, Time.deltaTime * 2.5f);
+                float alpha = Mathf.Lerp(iconColor.a, 0f, Time.deltaTime * 2.5f);
                 iconColor.a = alpha;
                 iconGraphic.color = iconColor;
                 backgroundColor.a = alpha;
