@@ -145,8 +145,6 @@ public class HandController : MonoBehaviour {
                 //toggle off
                 gameObject.SetActive(false);
                 AdjustAlpha(1);
-
-                PlayerController pc = GetComponentInParent<PlayerController>();
             }
         }
 
