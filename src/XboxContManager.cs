@@ -26,31 +26,31 @@ public class XboxContManager : MonoBehaviour
     /// <summary>
     /// The statics stay at A (0) until Awake runs.
     /// </summary>
-    public static XBoxInputs btn_SelectCard = 0;
+    public static XBoxInputs btn_SelectCard = XBoxInputs.A;
 
     public XBoxInputs Sit;
-    public static XBoxInputs btn_Sit = 0;
+    public static XBoxInputs btn_Sit = XBoxInputs.A;
 
     public XBoxInputs Stand;
-    public static XBoxInputs btn_Stand = 0;
+    public static XBoxInputs btn_Stand = XBoxInputs.A;
 
     public XBoxInputs ObjectInteract;
-    public static XBoxInputs btn_ObjectInteract = 0;
+    public static XBoxInputs btn_ObjectInteract = XBoxInputs.A;
 
     public XBoxInputs ReticuleToggle;
-    public static XBoxInputs btn_ReticuleToggle = 0;
+    public static XBoxInputs btn_ReticuleToggle = XBoxInputs.A;
 
     public XBoxInputs Option;
-    public static XBoxInputs btn_Option = 0;
+    public static XBoxInputs btn_Option = XBoxInputs.A;
 
     public XBoxInputs BookToggle;
-    public static XBoxInputs btn_BookToggle = 0;
+    public static XBoxInputs btn_BookToggle = XBoxInputs.A;
 
     public XBoxInputs PageLeft;
-    public static XBoxInputs btn_PageLeft = 0;
+    public static XBoxInputs btn_PageLeft = XBoxInputs.A;
 
     public XBoxInputs PageRight;
-    public static XBoxInputs btn_PageRight = 0;
+    public static XBoxInputs btn_PageRight = XBoxInputs.A;
 
     #endregion
 
