@@ -127,7 +127,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     /// Seconds for the Setting move back to posStart; CloseBook and BeginSetting reset it before
     /// each close.
     /// </summary>
-    private float animateSpeed = 3.0f;
+    private float settingTime = 3.0f;
 
     protected bool isFlipping = false;
 
@@ -319,10 +319,10 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
 
             case BookAnimationStates.Setting:
                 animateTimer += Time.deltaTime;
-                // medV is the 0..1 share of the Setting time, e.g. 1.5 s into a 3 s move gives
-                // 0.5; above 1 the book is placed at rest and the rendered pages are released.
-                float medV = animateTimer / animateSpeed;
-                if (medV > 1.0f)
+                // settingProgress is the 0..1 share of the Setting time, e.g. 1.5 s into a 3 s move
+                // gives 0.5; above 1 the book is placed at rest and the rendered pages are released.
+                float settingProgress = animateTimer / settingTime;
+                if (settingProgress > 1.0f)
                 {
                     transform.position = posStart;
                     if (AutoOpen == false && MoveToPlayer == true)
@@ -341,17 +341,17 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 }
                 else
                 {
-                    transform.position = Vector3.Lerp(posEnd, posStart, medV);
+                    transform.position = Vector3.Lerp(posEnd, posStart, settingProgress);
 
                     Quaternion startRotation = Quaternion.Euler(rotStart);
 
                     if (AutoOpen == true)
                     {
-                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, medV);
+                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, settingProgress);
                     }
                     else
                     {
-                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, medV);
+                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, settingProgress);
                     }
                 }
 
@@ -545,7 +545,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             rotStart = transform.localRotation.eulerAngles;
             posStart = transform.position - player.transform.TransformVector(secondHorizontalShift);
             animateTimer = 0;
-            animateSpeed = 1.5f;
+            settingTime = 1.5f;
             isAnimating = true;
         }
         else
@@ -577,7 +577,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             // then puts the book back to rest.
             yield return new WaitForSeconds(1.5f);
             animateTimer = 0;
-            animateSpeed = 3;
+            settingTime = 3;
             FadeOut(1.0f);
         }
         else
@@ -588,7 +588,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             rotStart = transform.localRotation.eulerAngles;
             posStart = transform.position - player.transform.TransformVector(secondHorizontalShift);
             animateTimer = 0;
-            animateSpeed = 1.5f;
+            settingTime = 1.5f;
             isAnimating = true;
         }
 
