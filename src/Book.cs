@@ -75,7 +75,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     //  Animator
     public Animator bookAnimator;
     //  Animation
-    private Animation an;
+    private Animation bookAnimation;
     //  Particle System
     [SerializeField]
     public ParticleSystem ps;
@@ -167,7 +167,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
         player          = GameObject.FindGameObjectWithTag("Player");
         playerCamera    = GameObject.FindGameObjectWithTag("Center");
 
-        an              = GetComponent<Animation>();
+        bookAnimation   = GetComponent<Animation>();
 
         if (PopulateOnStart) {
             PopulateBook ();
@@ -788,14 +788,14 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 return;
             }
 
-            int noP = book.pages.Count;
+            int pageCount = book.pages.Count;
 
             // midV is half the page count rounded up, e.g. 5 pages give 3.
-            int midV = (int)Mathf.Ceil((float)noP / 2.0f);
+            int midV = (int)Mathf.Ceil((float)pageCount / 2.0f);
 
             int curPageCount = 0;
             //Assign text information
-            for (int i = 0; i < noP; i++) {
+            for (int i = 0; i < pageCount; i++) {
                 BookPage tempBP = new BookPage ();
                 tempBP.frontText = book.pages [curPageCount];
                 curPageCount++;
@@ -1121,12 +1121,12 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     }
 
     protected GameObject CheckVivePageSwap(GameObject originalPrefab) {
-        foreach (VivePageSwap vsp in vivePageSwaps) {
+        foreach (VivePageSwap swap in vivePageSwaps) {
             // Matches by reference or by a name containing the original's name, so instances and
             // clones match too; the first match wins.
-            if (vsp.originalPrefab == originalPrefab || originalPrefab.name.Contains(vsp.originalPrefab.name) )
+            if (swap.originalPrefab == originalPrefab || originalPrefab.name.Contains(swap.originalPrefab.name) )
             {
-                return vsp.vivePrefab;
+                return swap.vivePrefab;
             }
         }
         return originalPrefab;
