@@ -790,9 +790,6 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
 
             int pageCount = book.pages.Count;
 
-            // midV is half the page count rounded up, e.g. 5 pages give 3.
-            int midV = (int)Mathf.Ceil((float)pageCount / 2.0f);
-
             int curPageCount = 0;
             //Assign text information
             for (int i = 0; i < pageCount; i++) {
@@ -808,9 +805,9 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 // Text pages alternate between the right and left page prefabs, starting on the
                 // right, when a leftPage prefab is set.
                 if (useLeft == false || leftPage == null) {
-                    pageInst = Instantiate (page) as Transform;
+                    pageInst = Instantiate (page);
                 } else {
-                    pageInst = Instantiate (leftPage) as Transform;
+                    pageInst = Instantiate (leftPage);
                 }
 
                 useLeft = !useLeft;
@@ -1148,7 +1145,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             page.transform.rotation = bookCamera.transform.rotation;
             page.SetActive(true);
 
-            bookCamera.GetComponent<BookCamera>().GetCamera().Render();
+            bookCamera.GetCamera().Render();
             page.SetActive(false);
         }
     }
