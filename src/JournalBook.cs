@@ -208,16 +208,16 @@ public class JournalBook : Book
 				{
 					GameObject prefab = CheckVivePageSwap( pagesGroups[i][j] );
 
-					var newTransform = Instantiate( prefab );
-					newTransform.name = pagesGroups[i][j].name;
-					newTransform.transform.SetParent( UIRoot, true );
+					var newPage = Instantiate( prefab );
+					newPage.name = pagesGroups[i][j].name;
+					newPage.transform.SetParent( UIRoot, true );
 
 					int pageInstanceIndex = -1;
 					for ( int k = 0; k < pageInstances.Length; ++k )
 					{
 						// Matches by name, so page names inside these groups must be unique or the
 						// last match wins.
-						if ( pageInstances[k].GetPage() != null && pageInstances[k].GetPage().gameObject.name == newTransform.name )
+						if ( pageInstances[k].GetPage() != null && pageInstances[k].GetPage().gameObject.name == newPage.name )
 						{
 							pageInstanceIndex = k;
 						}
@@ -228,7 +228,7 @@ public class JournalBook : Book
 					// not found by name keeps a destroyed reference.
 					Destroy( pagesGroups[i][j] );
 
-					pagesGroups[i][j] = newTransform.transform.gameObject;
+					pagesGroups[i][j] = newPage.transform.gameObject;
 
 					if ( pageInstanceIndex > -1 )
 					{
@@ -244,16 +244,16 @@ public class JournalBook : Book
 	{
 		// Instantiate it
 		// Name it Page_[NAME OF PREFAB]
-		GameObject pagePrefab2 = CheckVivePageSwap( pagePrefab );
-		var newTransform = Instantiate( pagePrefab2 );
-		newTransform.name = "Page_" + pagePrefab.name;
-		newTransform.transform.SetParent( UIRoot, true );
+		GameObject swappedPrefab = CheckVivePageSwap( pagePrefab );
+		var newPage = Instantiate( swappedPrefab );
+		newPage.name = "Page_" + pagePrefab.name;
+		newPage.transform.SetParent( UIRoot, true );
 
 		// Add it as a page
-		pageGroup.Add( newTransform.transform.gameObject );
+		pageGroup.Add( newPage.transform.gameObject );
 
 		// Hide the page
-		newTransform.SetActive( false );
+		newPage.SetActive( false );
 
 	}
 
