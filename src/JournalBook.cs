@@ -276,12 +276,12 @@ public class JournalBook : Book
 
 				if ( clue.customPage )
 				{
-					GameObject obj = Resources.Load( "BookPages/" + clue.PageID ) as GameObject;
+					GameObject customPage = Resources.Load( "BookPages/" + clue.PageID ) as GameObject;
 					// A custom page missing from Resources is skipped entirely, so the clue is not
 					// recorded as contained.
-					if ( obj == null ) continue;
+					if ( customPage == null ) continue;
 
-					AddPrefabPage( pageGroup, obj );
+					AddPrefabPage( pageGroup, customPage );
 				}
 				else
 				{
@@ -401,27 +401,27 @@ public class JournalBook : Book
 		if ( clueTOC != null )
 		{
 			// Get the highlight from the TOC
-			var hlComp = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
-			var hlComp2 = hlComp;
+			var firstTarget = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
+			var target = firstTarget;
 
 			// Iterate through all values
 			do
 			{
 				// Get PageOptionToggle
-				var optionToggle = hlComp2.GetComponent<PageOptionToggle>();
+				var optionToggle = target.GetComponent<PageOptionToggle>();
 				if ( optionToggle != null )
 				{
 					if ( optionToggle.clueID == clue.ID )
 					{
 						// We found it, STOP!
-						clueTOC.currentHighlight = hlComp2.gameObject;
+						clueTOC.currentHighlight = target.gameObject;
 						return;
 					}
 				}
 
 				// Else, get next
-				hlComp2 = hlComp2.downObject.GetComponent<DPADTarget>();
-			} while ( hlComp2 != hlComp );
+				target = target.downObject.GetComponent<DPADTarget>();
+			} while ( target != firstTarget );
 		}
 	}
 
@@ -430,32 +430,32 @@ public class JournalBook : Book
 	/// </summary>
 	public void SetJournalHighlight()
 	{
-		var clueTOC = pagesGroups[(int)PageCategory.Start][0].GetComponent<PageInput>();
-		if ( clueTOC != null )
+		var contents = pagesGroups[(int)PageCategory.Start][0].GetComponent<PageInput>();
+		if ( contents != null )
 		{
 			// Get the highlight from the TOC
-			var hlComp = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
-			var hlComp2 = hlComp;
+			var firstTarget = ( contents.currentHighlight != null ? contents.currentHighlight.GetComponent<DPADTarget>() : contents.startingHighlight.GetComponent<DPADTarget>() );
+			var target = firstTarget;
 
 			// Iterate through all values
 			do
 			{
 				// Get PageOptionToggle
-				var optionToggle = hlComp2.GetComponent<PageOptionToggle>();
+				var optionToggle = target.GetComponent<PageOptionToggle>();
 				if ( optionToggle != null )
 				{
 					if ( optionToggle.option == PageOptionToggle.Option.TableOfContents &&
 						optionToggle.category == PageCategory.ClueTOC )
 					{
 						// We found it, STOP!
-						clueTOC.currentHighlight = hlComp2.gameObject;
+						contents.currentHighlight = target.gameObject;
 						return;
 					}
 				}
 
 				// Else, get next
-				hlComp2 = hlComp2.downObject.GetComponent<DPADTarget>();
-			} while ( hlComp2 != hlComp );
+				target = target.downObject.GetComponent<DPADTarget>();
+			} while ( target != firstTarget );
 		}
 	}
 
