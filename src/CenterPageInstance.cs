@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// The page that turns: front shows renderCamera's texture, back shows renderCamera2's texture.
+/// The page that turns: front shows renderCamera's texture, back shows backRenderCamera's texture.
 /// </summary>
 public class CenterPageInstance : PageInstance {
 
@@ -10,7 +10,7 @@ public class CenterPageInstance : PageInstance {
 	public Renderer backPageMesh;
 	public int backPageMaterialIndex;
 
-	BookCamera renderCamera2;
+	BookCamera backRenderCamera;
 
 	bool lastFlipDirection;
 	PageInput currentBackPage;
@@ -35,7 +35,7 @@ public class CenterPageInstance : PageInstance {
 	public override void Setup(Book b, BookCamera bc, BookCamera bc2 = null) {
 		book = b;
 		renderCamera = bc;
-		renderCamera2 = bc2;
+		backRenderCamera = bc2;
 		pageMesh.materials[materialIndex].mainTexture = bc.GetTexture();
 		// bc2 is required here despite its null default; a null value throws.
 		backPageMesh.materials[backPageMaterialIndex].mainTexture = bc2.GetTexture();
@@ -51,19 +51,19 @@ public class CenterPageInstance : PageInstance {
 		backPageMesh.enabled = true;
 		// A null page shows the left blank page on the back instead of content.
 		if (pi == null) {
-			renderCamera2.SetBlank(true, true);
+			backRenderCamera.SetBlank(true, true);
 			return;
 		}
-		renderCamera2.SetBlank(false);
+		backRenderCamera.SetBlank(false);
 		pi.gameObject.SetActive(true);
 		// The page is moved under the second camera so it renders there, while its collider stays
 		// under this page for input.
-		pi.transform.parent = renderCamera2.transform;
+		pi.transform.parent = backRenderCamera.transform;
 		pi.transform.localPosition = new Vector3(-0.4f, 0f, 0.4f);
 		pi.transform.localRotation = Quaternion.identity;
 		pi.colliderObject.transform.parent = transform;
 		// Renders once right away so the back texture holds the new page before it is seen.
-		renderCamera2.GetCamera().Render();
+		backRenderCamera.GetCamera().Render();
 		backPageMesh.enabled = true;
 	}
 
