@@ -39,7 +39,7 @@ public class PageInstance : MonoBehaviour, IVisualMessageTarget {
         renderCamera = bc;
 		// The page mesh shows the camera's texture, so content changes appear only after that
 		// camera renders.
-		pageMesh.materials[materialIndex].mainTexture = (Texture)bc.GetTexture();
+		pageMesh.materials[materialIndex].mainTexture = bc.GetTexture();
 
         renderCamera.SetBlank( true, ( isFront == false ) );
     }
