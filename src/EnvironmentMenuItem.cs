@@ -23,8 +23,8 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 	public Renderer readyRenderer;
 	Material readyMaterial;
 	public Color highlightColor;
-	List<Material> mat;
-	List<Material> mat2;
+	List<Material> rimMaterials;
+	List<Material> emissionMaterials;
 	float emissive;
 	public Color readyHighlightColor;
 	Color lowColor;
@@ -34,11 +34,11 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 	void Start () {
 		// Reparents to the grandparent in Start, so the item leaves its original parent once.
 		transform.SetParent(transform.parent.parent);
-		mat = new List<Material>();
-		mat2 = new List<Material>();
+		rimMaterials = new List<Material>();
+		emissionMaterials = new List<Material>();
 		Material m = renderer.material;
 		if (m.HasProperty("_RimColor")) {
-			mat.Add(m);
+			rimMaterials.Add(m);
 			// When Daydream is active the inspector colours are kept instead of being read from
 			// the materials.
 			if (!OculusModeController.IsDaydreamActive()) {
@@ -49,11 +49,11 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 		foreach (Renderer r in additionalMeshes) {
 			m = r.material;
 			if (m.HasProperty("_RimColor")) {
-				mat.Add(m);
+				rimMaterials.Add(m);
 				m.SetColor("_RimColor", Color.black);
 			}
 			if (m.HasProperty("_EmissionColor")) {
-				mat2.Add(m);
+				emissionMaterials.Add(m);
 			}
 		}
 		if (highlightGlow != null) {
@@ -69,8 +69,8 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 		}
 		readyMaterial.SetColor("_EmissionColor", lowColor);
 		readyMaterialStartColor = readyMaterial.color;
-		foreach (Material mm in mat2) {
-			mm.SetColor("_EmissionColor", lowColorBifold);
+		foreach (Material material in emissionMaterials) {
+			material.SetColor("_EmissionColor", lowColorBifold);
 		}
 	}
 
@@ -126,10 +126,10 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 	public void LookOn() {
 		PlayerController pc = GameObject.FindGameObjectWithTag(Tags.Player).GetComponent<PlayerController>();
 		if (cardGame.CanReset() || pc.IsStanding()) {
-			foreach (Material m in mat) {
+			foreach (Material m in rimMaterials) {
 				m.SetColor("_RimColor", highlightColor);
 			}
-			foreach (Material m in mat2) {
+			foreach (Material m in emissionMaterials) {
 				m.SetColor("_EmissionColor", readyHighlightColor);
 			}
 			if (highlightAnimator != null) {
@@ -146,10 +146,10 @@ public class EnvironmentMenuItem : MonoBehaviour, IEventSystemHandler, IVisualMe
 	}
 
 	public void LookOff() {
-		foreach (Material m in mat) {
+		foreach (Material m in rimMaterials) {
 			m.SetColor("_RimColor", Color.black);
 		}
-		foreach (Material m in mat2) {
+		foreach (Material m in emissionMaterials) {
 			m.SetColor("_EmissionColor", lowColorBifold);
 		}
 		if (highlightAnimator != null) {
