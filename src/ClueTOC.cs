@@ -33,30 +33,30 @@ public class ClueTOC : MonoBehaviour {
 			GameObject last = null;
 
 			Vector3 pos = startPos.anchoredPosition3D;
-			foreach (ClueData d in clues) {
-				GameObject go = Instantiate(clueIndexPrefab);
-				go.transform.parent = startPos.transform.parent;
-				go.GetComponent<RectTransform>().localScale = Vector3.one;
-				go.GetComponent<RectTransform>().anchoredPosition3D = pos;
-				go.GetComponent<PageOptionToggle>().SetClue(d);
-				go.GetComponent<PageOptionToggle>().pageInput = GetComponent<PageInput>();
+			foreach (ClueData clue in clues) {
+				GameObject entry = Instantiate(clueIndexPrefab);
+				entry.transform.parent = startPos.transform.parent;
+				entry.GetComponent<RectTransform>().localScale = Vector3.one;
+				entry.GetComponent<RectTransform>().anchoredPosition3D = pos;
+				entry.GetComponent<PageOptionToggle>().SetClue(clue);
+				entry.GetComponent<PageOptionToggle>().pageInput = GetComponent<PageInput>();
 
 				if (first == null) {
-					first = go;
+					first = entry;
 				} else {
-					last.GetComponent<DPADTarget>().downObject = go;
-					go.GetComponent<DPADTarget>().upObject = last;
+					last.GetComponent<DPADTarget>().downObject = entry;
+					entry.GetComponent<DPADTarget>().upObject = last;
 				}
-				go.GetComponent<DPADTarget>().leftObject = null;
-				go.GetComponent<DPADTarget>().rightObject = null;
-				last = go;
+				entry.GetComponent<DPADTarget>().leftObject = null;
+				entry.GetComponent<DPADTarget>().rightObject = null;
+				last = entry;
 
 				// Each entry goes one spacing further on y; a negative spacing lists downward.
 				pos.y += spacing;
 
 				GameObject collider = Instantiate(clueIndexColliderPrefab);
-				collider.GetComponent<PageOptionToggle>().label = go.GetComponent<PageOptionToggle>().label;
-				collider.GetComponent<PageOptionToggle>().toggleSprite = go.GetComponent<PageOptionToggle>().toggleSprite;
+				collider.GetComponent<PageOptionToggle>().label = entry.GetComponent<PageOptionToggle>().label;
+				collider.GetComponent<PageOptionToggle>().toggleSprite = entry.GetComponent<PageOptionToggle>().toggleSprite;
 
 				collider.transform.parent = colliderParent;
 				Vector3 localPos = new Vector3(colliderX, 0f, colliderZ);
@@ -64,8 +64,8 @@ public class ClueTOC : MonoBehaviour {
 				Vector3 worldPos = collider.transform.position;
 				// The collider keeps its local x/z offset but takes the entry's world height so
 				// the two line up.
-				collider.transform.position = new Vector3(worldPos.x, go.transform.position.y, worldPos.z);
-				collider.GetComponent<PageOptionToggle>().clueID = d.ID;
+				collider.transform.position = new Vector3(worldPos.x, entry.transform.position.y, worldPos.z);
+				collider.GetComponent<PageOptionToggle>().clueID = clue.ID;
 				collider.GetComponent<PageOptionToggle>().pageInput = GetComponent<PageInput>();
 				collider.GetComponent<PageOptionToggle>().enabled = true;
 			}
