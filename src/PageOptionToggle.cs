@@ -151,11 +151,11 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
         }
         else if (option == Option.RestartGame)
         {
-            GameObject play = GameObject.FindGameObjectWithTag("Player");
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
 
             // Restart is offered only while the player is seated at a table whose last game is
             // still active.
-            if (CardGame.lastPlayedGame != null && CardGame.lastPlayedGame.ActiveGame && play.GetComponent<PlayerController>().IsSitting())
+            if (CardGame.lastPlayedGame != null && CardGame.lastPlayedGame.ActiveGame && player.GetComponent<PlayerController>().IsSitting())
             {
                 disabledToggle = false;
             }
@@ -236,65 +236,65 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
 
             case Option.Recalibrate:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
                     // The coroutine runs on PlayerBookController, so it keeps going after this
                     // page is hidden by CloseBook on the next line.
-                    play.GetComponent<PlayerBookController>().StartCoroutine(Calibrate());
-                    play.GetComponent<PlayerBookController>().journalBook.CloseBook();
+                    player.GetComponent<PlayerBookController>().StartCoroutine(Calibrate());
+                    player.GetComponent<PlayerBookController>().journalBook.CloseBook();
                 }
 
                 break;
 
             case Option.AdjustHeight:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
-                    play.GetComponent<PlayerController>().ToggleHeightAdjust();
+                    player.GetComponent<PlayerController>().ToggleHeightAdjust();
                 }
                 break;
 
             case Option.AdjustUp:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
                     // Each step moves the root by 0.025 units; OnRecalibrate applies the new
                     // height.
-                    play.GetComponent<OculusModeController>().IncreaseViveRootHeight(.025f);
-                    play.GetComponent<OculusModeController>().OnRecalibrate();
+                    player.GetComponent<OculusModeController>().IncreaseViveRootHeight(.025f);
+                    player.GetComponent<OculusModeController>().OnRecalibrate();
                 }
                 break;
             case Option.AdjustDown:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
-                    play.GetComponent<OculusModeController>().DecreaseViveRootHeight(.025f);
-                    play.GetComponent<OculusModeController>().OnRecalibrate();
+                    player.GetComponent<OculusModeController>().DecreaseViveRootHeight(.025f);
+                    player.GetComponent<OculusModeController>().OnRecalibrate();
                 }
                 break;
 
             case Option.ResetHeight:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
-                    play.GetComponent<OculusModeController>().ResetViveRootHeight();
-                    play.GetComponent<OculusModeController>().OnRecalibrate();
+                    player.GetComponent<OculusModeController>().ResetViveRootHeight();
+                    player.GetComponent<OculusModeController>().OnRecalibrate();
                 }
                 break;
 
             case Option.TableOfContents:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
-                    play.GetComponent<PlayerBookController>().journalBook.FlipToSection(category);
+                    player.GetComponent<PlayerBookController>().journalBook.FlipToSection(category);
                 }
                 break;
 
             case Option.ClueTOC:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
 
-                    play.GetComponent<PlayerBookController>().journalBook.FlipToClue(clueID);
+                    player.GetComponent<PlayerBookController>().journalBook.FlipToClue(clueID);
                 }
                 break;
 
@@ -302,7 +302,7 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
                 {
                     if (hasConfirmed)
                     {
-                        GameObject play = GameObject.FindGameObjectWithTag("Player");
+                        GameObject player = GameObject.FindGameObjectWithTag("Player");
 
                         // Game data is cleared first, then all PlayerPrefs, so nothing saved
                         // before the reset remains.
@@ -314,12 +314,12 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
                             // Without hand controllers, the gesture hand is switched back on
                             // before the table returns to onboarding.
                             if (!OculusModeController.UseHandControllers())
-                                play.GetComponent<PlayerController>().SwitchToGestureHand();
+                                player.GetComponent<PlayerController>().SwitchToGestureHand();
 
                             CardGame.lastPlayedGame.ResetToOnboarding();
                         }
 
-                        play.GetComponent<PlayerBookController>().journalBook.CloseBook();
+                        player.GetComponent<PlayerBookController>().journalBook.CloseBook();
 
                         label.text = Localization.Get(textKey);
                         hasConfirmed = false;
@@ -370,8 +370,8 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
 
             case Option.QuitBook:
                 {
-                    GameObject play = GameObject.FindGameObjectWithTag("Player");
-                    play.GetComponent<PlayerBookController>().journalBook.CloseBook();
+                    GameObject player = GameObject.FindGameObjectWithTag("Player");
+                    player.GetComponent<PlayerBookController>().journalBook.CloseBook();
                 }
                 break;
 
@@ -397,10 +397,10 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
 					GameObject[] games = GameObject.FindGameObjectsWithTag (Tags.CardGame);
 					foreach(GameObject go in games)
 					{
-						CardGame g = go.GetComponent<CardGame> ();
-						if (g != null && g.gameType == CardGame.GameType.Klondike) {
-							if (g.ActiveGame) {
-								g.ActiveGame = false;
+						CardGame game = go.GetComponent<CardGame> ();
+						if (game != null && game.gameType == CardGame.GameType.Klondike) {
+							if (game.ActiveGame) {
+								game.ActiveGame = false;
 							}
 							break;
 						}
@@ -425,8 +425,8 @@ public class PageOptionToggle : MonoBehaviour, IDPADTarget, IVisualMessageTarget
                         {
                             CardGame.lastPlayedGame.RestartGame();
 
-                            GameObject play = GameObject.FindGameObjectWithTag("Player");
-                            play.GetComponent<PlayerBookController>().journalBook.CloseBook();
+                            GameObject player = GameObject.FindGameObjectWithTag("Player");
+                            player.GetComponent<PlayerBookController>().journalBook.CloseBook();
                         }
 
                         label.text = Localization.Get(textKey);
