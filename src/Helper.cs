@@ -22,7 +22,7 @@ public class Helper
     public static string Decrypt(string toDecrypt, string key)
     {
         byte[] keyArray = UTF8Encoding.UTF8.GetBytes(key);
-        byte[] toEncryptArray = Convert.FromBase64String(toDecrypt);
+        byte[] toDecryptArray = Convert.FromBase64String(toDecrypt);
 
         var rDel = new RijndaelManaged();
         rDel.Key = keyArray;
@@ -30,7 +30,7 @@ public class Helper
         rDel.Padding = PaddingMode.PKCS7;
        
         var cTransform = rDel.CreateDecryptor();
-        var resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+        var resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
         return UTF8Encoding.UTF8.GetString(resultArray);
     }
 
