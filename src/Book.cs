@@ -75,7 +75,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     //  Animator
     public Animator bookAnimator;
     //  Animation
-    private Animation an;
+    private Animation bookAnimation;
     //  Particle System
     [SerializeField]
     public ParticleSystem ps;
@@ -127,7 +127,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     /// Seconds for the Setting move back to posStart; CloseBook and BeginSetting reset it before
     /// each close.
     /// </summary>
-    private float animateSpeed = 3.0f;
+    private float settingTime = 3.0f;
 
     protected bool isFlipping = false;
 
@@ -167,7 +167,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
         player          = GameObject.FindGameObjectWithTag("Player");
         playerCamera    = GameObject.FindGameObjectWithTag("Center");
 
-        an              = GetComponent<Animation>();
+        bookAnimation   = GetComponent<Animation>();
 
         if (PopulateOnStart) {
             PopulateBook ();
@@ -319,10 +319,10 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
 
             case BookAnimationStates.Setting:
                 animateTimer += Time.deltaTime;
-                // medV is the 0..1 share of the Setting time, e.g. 1.5 s into a 3 s move gives
-                // 0.5; above 1 the book is placed at rest and the rendered pages are released.
-                float medV = animateTimer / animateSpeed;
-                if (medV > 1.0f)
+                // settingProgress is the 0..1 share of the Setting time, e.g. 1.5 s into a 3 s move
+                // gives 0.5; above 1 the book is placed at rest and the rendered pages are released.
+                float settingProgress = animateTimer / settingTime;
+                if (settingProgress > 1.0f)
                 {
                     transform.position = posStart;
                     if (AutoOpen == false && MoveToPlayer == true)
@@ -341,17 +341,17 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 }
                 else
                 {
-                    transform.position = Vector3.Lerp(posEnd, posStart, medV);
+                    transform.position = Vector3.Lerp(posEnd, posStart, settingProgress);
 
                     Quaternion startRotation = Quaternion.Euler(rotStart);
 
                     if (AutoOpen == true)
                     {
-                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, medV);
+                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, settingProgress);
                     }
                     else
                     {
-                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, medV);
+                        transform.localRotation = Quaternion.Lerp(transform.localRotation, startRotation, settingProgress);
                     }
                 }
 
@@ -545,7 +545,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             rotStart = transform.localRotation.eulerAngles;
             posStart = transform.position - player.transform.TransformVector(secondHorizontalShift);
             animateTimer = 0;
-            animateSpeed = 1.5f;
+            settingTime = 1.5f;
             isAnimating = true;
         }
         else
@@ -577,7 +577,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             // then puts the book back to rest.
             yield return new WaitForSeconds(1.5f);
             animateTimer = 0;
-            animateSpeed = 3;
+            settingTime = 3;
             FadeOut(1.0f);
         }
         else
@@ -588,7 +588,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             rotStart = transform.localRotation.eulerAngles;
             posStart = transform.position - player.transform.TransformVector(secondHorizontalShift);
             animateTimer = 0;
-            animateSpeed = 1.5f;
+            settingTime = 1.5f;
             isAnimating = true;
         }
 
@@ -788,14 +788,11 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 return;
             }
 
-            int noP = book.pages.Count;
-
-            // midV is half the page count rounded up, e.g. 5 pages give 3.
-            int midV = (int)Mathf.Ceil((float)noP / 2.0f);
+            int pageCount = book.pages.Count;
 
             int curPageCount = 0;
             //Assign text information
-            for (int i = 0; i < noP; i++) {
+            for (int i = 0; i < pageCount; i++) {
                 BookPage tempBP = new BookPage ();
                 tempBP.frontText = book.pages [curPageCount];
                 curPageCount++;
@@ -808,9 +805,9 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
                 // Text pages alternate between the right and left page prefabs, starting on the
                 // right, when a leftPage prefab is set.
                 if (useLeft == false || leftPage == null) {
-                    pageInst = Instantiate (page) as Transform;
+                    pageInst = Instantiate (page);
                 } else {
-                    pageInst = Instantiate (leftPage) as Transform;
+                    pageInst = Instantiate (leftPage);
                 }
 
                 useLeft = !useLeft;
@@ -1121,12 +1118,12 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
     }
 
     protected GameObject CheckVivePageSwap(GameObject originalPrefab) {
-        foreach (VivePageSwap vsp in vivePageSwaps) {
+        foreach (VivePageSwap swap in vivePageSwaps) {
             // Matches by reference or by a name containing the original's name, so instances and
             // clones match too; the first match wins.
-            if (vsp.originalPrefab == originalPrefab || originalPrefab.name.Contains(vsp.originalPrefab.name) )
+            if (swap.originalPrefab == originalPrefab || originalPrefab.name.Contains(swap.originalPrefab.name) )
             {
-                return vsp.vivePrefab;
+                return swap.vivePrefab;
             }
         }
         return originalPrefab;
@@ -1148,7 +1145,7 @@ public class Book : MonoBehaviour, IEventSystemHandler, IVisualMessageTarget
             page.transform.rotation = bookCamera.transform.rotation;
             page.SetActive(true);
 
-            bookCamera.GetComponent<BookCamera>().GetCamera().Render();
+            bookCamera.GetCamera().Render();
             page.SetActive(false);
         }
     }

@@ -208,16 +208,16 @@ public class JournalBook : Book
 				{
 					GameObject prefab = CheckVivePageSwap( pagesGroups[i][j] );
 
-					var newTransform = Instantiate( prefab );
-					newTransform.name = pagesGroups[i][j].name;
-					newTransform.transform.SetParent( UIRoot, true );
+					var newPage = Instantiate( prefab );
+					newPage.name = pagesGroups[i][j].name;
+					newPage.transform.SetParent( UIRoot, true );
 
 					int pageInstanceIndex = -1;
 					for ( int k = 0; k < pageInstances.Length; ++k )
 					{
 						// Matches by name, so page names inside these groups must be unique or the
 						// last match wins.
-						if ( pageInstances[k].GetPage() != null && pageInstances[k].GetPage().gameObject.name == newTransform.name )
+						if ( pageInstances[k].GetPage() != null && pageInstances[k].GetPage().gameObject.name == newPage.name )
 						{
 							pageInstanceIndex = k;
 						}
@@ -228,7 +228,7 @@ public class JournalBook : Book
 					// not found by name keeps a destroyed reference.
 					Destroy( pagesGroups[i][j] );
 
-					pagesGroups[i][j] = newTransform.transform.gameObject;
+					pagesGroups[i][j] = newPage.transform.gameObject;
 
 					if ( pageInstanceIndex > -1 )
 					{
@@ -244,16 +244,16 @@ public class JournalBook : Book
 	{
 		// Instantiate it
 		// Name it Page_[NAME OF PREFAB]
-		GameObject pagePrefab2 = CheckVivePageSwap( pagePrefab );
-		var newTransform = Instantiate( pagePrefab2 );
-		newTransform.name = "Page_" + pagePrefab.name;
-		newTransform.transform.SetParent( UIRoot, true );
+		GameObject swappedPrefab = CheckVivePageSwap( pagePrefab );
+		var newPage = Instantiate( swappedPrefab );
+		newPage.name = "Page_" + pagePrefab.name;
+		newPage.transform.SetParent( UIRoot, true );
 
 		// Add it as a page
-		pageGroup.Add( newTransform.transform.gameObject );
+		pageGroup.Add( newPage.transform.gameObject );
 
 		// Hide the page
-		newTransform.SetActive( false );
+		newPage.SetActive( false );
 
 	}
 
@@ -276,12 +276,12 @@ public class JournalBook : Book
 
 				if ( clue.customPage )
 				{
-					GameObject obj = Resources.Load( "BookPages/" + clue.PageID ) as GameObject;
+					GameObject customPage = Resources.Load( "BookPages/" + clue.PageID ) as GameObject;
 					// A custom page missing from Resources is skipped entirely, so the clue is not
 					// recorded as contained.
-					if ( obj == null ) continue;
+					if ( customPage == null ) continue;
 
-					AddPrefabPage( pageGroup, obj );
+					AddPrefabPage( pageGroup, customPage );
 				}
 				else
 				{
@@ -401,27 +401,27 @@ public class JournalBook : Book
 		if ( clueTOC != null )
 		{
 			// Get the highlight from the TOC
-			var hlComp = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
-			var hlComp2 = hlComp;
+			var firstTarget = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
+			var target = firstTarget;
 
 			// Iterate through all values
 			do
 			{
 				// Get PageOptionToggle
-				var optionToggle = hlComp2.GetComponent<PageOptionToggle>();
+				var optionToggle = target.GetComponent<PageOptionToggle>();
 				if ( optionToggle != null )
 				{
 					if ( optionToggle.clueID == clue.ID )
 					{
 						// We found it, STOP!
-						clueTOC.currentHighlight = hlComp2.gameObject;
+						clueTOC.currentHighlight = target.gameObject;
 						return;
 					}
 				}
 
 				// Else, get next
-				hlComp2 = hlComp2.downObject.GetComponent<DPADTarget>();
-			} while ( hlComp2 != hlComp );
+				target = target.downObject.GetComponent<DPADTarget>();
+			} while ( target != firstTarget );
 		}
 	}
 
@@ -430,32 +430,32 @@ public class JournalBook : Book
 	/// </summary>
 	public void SetJournalHighlight()
 	{
-		var clueTOC = pagesGroups[(int)PageCategory.Start][0].GetComponent<PageInput>();
-		if ( clueTOC != null )
+		var contents = pagesGroups[(int)PageCategory.Start][0].GetComponent<PageInput>();
+		if ( contents != null )
 		{
 			// Get the highlight from the TOC
-			var hlComp = ( clueTOC.currentHighlight != null ? clueTOC.currentHighlight.GetComponent<DPADTarget>() : clueTOC.startingHighlight.GetComponent<DPADTarget>() );
-			var hlComp2 = hlComp;
+			var firstTarget = ( contents.currentHighlight != null ? contents.currentHighlight.GetComponent<DPADTarget>() : contents.startingHighlight.GetComponent<DPADTarget>() );
+			var target = firstTarget;
 
 			// Iterate through all values
 			do
 			{
 				// Get PageOptionToggle
-				var optionToggle = hlComp2.GetComponent<PageOptionToggle>();
+				var optionToggle = target.GetComponent<PageOptionToggle>();
 				if ( optionToggle != null )
 				{
 					if ( optionToggle.option == PageOptionToggle.Option.TableOfContents &&
 						optionToggle.category == PageCategory.ClueTOC )
 					{
 						// We found it, STOP!
-						clueTOC.currentHighlight = hlComp2.gameObject;
+						contents.currentHighlight = target.gameObject;
 						return;
 					}
 				}
 
 				// Else, get next
-				hlComp2 = hlComp2.downObject.GetComponent<DPADTarget>();
-			} while ( hlComp2 != hlComp );
+				target = target.downObject.GetComponent<DPADTarget>();
+			} while ( target != firstTarget );
 		}
 	}
 
