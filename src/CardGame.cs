@@ -1562,7 +1562,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // starts its end animation, so the two do not fight.
         if (useStackAnimation < stackWinAnimations.Length) {
             List<Card> cards = deck.GetCards();
-            GameObject winAnimation = (GameObject.Instantiate(stackWinAnimations[useStackAnimation]) as GameObject);
+            GameObject winAnimation = GameObject.Instantiate(stackWinAnimations[useStackAnimation]);
 
             winAnimation.SetActive(false);
             winAnimation.transform.parent = gameObject.transform;

@@ -162,7 +162,7 @@ public class CardStack : MonoBehaviour, IDPADTarget {
 		float alpha = superHighlight ? 0.3f : 0.75f;
 		float currentAlpha = alpha;
 		for (int i=0; i<newCards.Count; i++) {
-			GameObject ghostCard = (GameObject) MonoBehaviour.Instantiate(ghostCardPrefab);
+			GameObject ghostCard = MonoBehaviour.Instantiate(ghostCardPrefab);
 			ghostCard.GetComponent<GhostCard>().SuperHighlightMode = superHighlight;
 			ghostCard.GetComponent<GhostCard>().SetCard(newCards[i].GetSuit(),newCards[i].GetValue(),cardGame);
 			ghostCard.GetComponent<GhostCard>().SetTransparency(currentAlpha);

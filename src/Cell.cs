@@ -31,7 +31,7 @@ public class Cell : CardStack, IVisualMessageTarget {
 		indicator.SetActive(false);
 		if (PileIndicator == null)
 			PileIndicator = Resources.Load(PileIndicatorName) as GameObject;
-		indicator = (GameObject) GameObject.Instantiate(PileIndicator);
+		indicator = GameObject.Instantiate(PileIndicator);
 		indicator.transform.parent = this.gameObject.transform;
 		indicator.transform.localPosition = new Vector3(0,-0.01f,0);
 		indicator.transform.localRotation = Quaternion.Euler(90,0,0);

@@ -35,7 +35,7 @@ public class Foundation : CardStack, IVisualMessageTarget {
 		if (FoundationIndicator == null) {
 			FoundationIndicator = Resources.Load(FoundationIndicatorName) as GameObject;
 		}
-		indicator = Instantiate(FoundationIndicator) as GameObject;
+		indicator = Instantiate(FoundationIndicator);
 		indicator.transform.parent = gameObject.transform;
 		indicator.transform.localPosition = new Vector3(0f, -0.01f, 0f);
 		indicator.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);

@@ -102,7 +102,7 @@ public class HUD : MonoBehaviour
 		}
 		else
 		{
-			GameObject toasterObject = Instantiate(toasterPrefab) as GameObject;
+			GameObject toasterObject = Instantiate(toasterPrefab);
 			toasterObject.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 			toasterObject.transform.position = triggerObject.position + offset;
 			toasterObject.transform.rotation = transform.rotation;

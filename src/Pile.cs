@@ -83,7 +83,7 @@ public class Pile : CardStack, IVisualMessageTarget {
 		if (PileIndicator == null){
 			PileIndicator = Resources.Load(PileIndicatorName) as GameObject;
 		}
-		indicator = Object.Instantiate(PileIndicator) as GameObject;
+		indicator = Object.Instantiate(PileIndicator);
 		indicator.transform.parent = gameObject.transform;
 		indicator.transform.localPosition = new Vector3(0f,-0.01f,0f);
 		indicator.transform.localRotation = Quaternion.Euler(90f,0f,0f);
