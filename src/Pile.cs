@@ -36,7 +36,7 @@ public class Pile : CardStack, IVisualMessageTarget {
 
 			// Kings and Aces are special cards in klondike
 			// Any other pile in the game will only take Aces as the first card
-			if (card.GetValue() == 0 && cardGame.gameType != CardGame.GameType.Yukon){
+			if (card.GetValue() == Card.Value.Ace && cardGame.gameType != CardGame.GameType.Yukon){
 				return false;
 			}
 
