@@ -106,10 +106,10 @@ public class Cell : CardStack, IVisualMessageTarget {
 	/// Only the top card can be moved out of a cell; empty returns null.
 	/// </summary>
 	public override List<Card> GetLargestStack() {
-		Card topStack = GetTopCard();
-		if (topStack != null) {
+		Card topCard = GetTopCard();
+		if (topCard != null) {
 			List<Card> retval = new List<Card>();
-			retval.Add(topStack);
+			retval.Add(topCard);
 
 			return retval;
 		}
