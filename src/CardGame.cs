@@ -836,19 +836,19 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         // Spider here starts with foundations already filled: two aces of one colour and two kings
         // of the other. The rest of the deck is dealt round robin to the piles.
-        Card aceOfSpades = deck.GetCardByValue(Card.Value.Ace);
-        foundations[0].AddCard(aceOfSpades);
+        Card firstAce = deck.GetCardByValue(Card.Value.Ace);
+        foundations[0].AddCard(firstAce);
         foundations[0].UpdateCardPositions();
 
-        foundations[1].AddCard(deck.GetCardByValueColor(Card.Value.Ace, aceOfSpades.GetColor()));
+        foundations[1].AddCard(deck.GetCardByValueColor(Card.Value.Ace, firstAce.GetColor()));
         foundations[1].UpdateCardPositions();
 
-        Card.CardColor diamondAceColor = (aceOfSpades.GetColor() == Card.CardColor.Black) ? Card.CardColor.Red : Card.CardColor.Black;
+        Card.CardColor kingColor = (firstAce.GetColor() == Card.CardColor.Black) ? Card.CardColor.Red : Card.CardColor.Black;
 
-        foundations[2].AddCard(deck.GetCardByValueColor(Card.Value.King, diamondAceColor));
+        foundations[2].AddCard(deck.GetCardByValueColor(Card.Value.King, kingColor));
         foundations[2].UpdateCardPositions();
 
-        foundations[3].AddCard(deck.GetCardByValueColor(Card.Value.King, diamondAceColor));
+        foundations[3].AddCard(deck.GetCardByValueColor(Card.Value.King, kingColor));
         foundations[3].UpdateCardPositions();
 
         int pileIndex = 0;
