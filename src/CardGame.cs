@@ -3063,23 +3063,23 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
             won = false;
 
             bool lost = false;
-            int maxFail = 0;
+            int stepCount = 0;
             int successCounter = 0;
-            int foolCounter = 0;
+            int drawsWithoutMove = 0;
             int forceUseExtraCardCounter = 0;
             // Random play: up to 2000 steps per try. A try is lost after 500 draws without a move,
             // after a second draw from a deck too short for a full waste, or when no cards remain
             // to draw.
-            while (!lost && !won && maxFail < 2000) {
-                maxFail++;
+            while (!lost && !won && stepCount < 2000) {
+                stepCount++;
 
                 PopulateValidMoves();
 
-                CardStack aaaCardStack = null;
+                CardStack setAsideWaste = null;
                 // The waste is set aside and used only when no other stack has a move, or with 40%
                 // odds, or when a short deck forces it.
                 if (stacksWithMove.Contains(waste)) {
-                    aaaCardStack = waste;
+                    setAsideWaste = waste;
                     stacksWithMove.Remove(waste);
                 }
 
@@ -3089,9 +3089,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 }
                 if (stacksWithMove.Count > 0) {
                     selectedStack = stacksWithMove[UnityEngine.Random.Range(0, stacksWithMove.Count)];
-                } else if(aaaCardStack != null) {
+                } else if(setAsideWaste != null) {
                     if ((UnityEngine.Random.Range(0, 10) > 5) || forceUseExtraCardCounter > 0) {
-                        selectedStack = aaaCardStack;
+                        selectedStack = setAsideWaste;
                     }
                 }
                 if (selectedStack != null) {
@@ -3108,16 +3108,16 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
                     UpdateTargets();
                     if (targetStacks.Count > 0) {
-                        foolCounter = 0;
+                        drawsWithoutMove = 0;
                         forceUseExtraCardCounter = 0;
                         successCounter++;
 
-                        CardStack se = targetStacks[UnityEngine.Random.Range(0, targetStacks.Count)];
+                        CardStack targetStack = targetStacks[UnityEngine.Random.Range(0, targetStacks.Count)];
                         
                         // MoveToTarget is based on selected stacks. Its a
                         // overloaded mess
                         selectedCard[0].GetCardStack().RemoveCard(selectedCard[0]);
-                        se.AddCard(selectedCard);
+                        targetStack.AddCard(selectedCard);
                     } else {
                         Debug.Log(":( " + highlightedStack.gameObject.name);
                     }
@@ -3135,8 +3135,8 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                                 }
                                 waste.AddCard(deck.GetTopCard());
                             }
-                            foolCounter++;
-                            if (foolCounter > 500 || forceUseExtraCardCounter > 1) {
+                            drawsWithoutMove++;
+                            if (drawsWithoutMove > 500 || forceUseExtraCardCounter > 1) {
                                 lost = true;
                             }
                         } else {
