@@ -1904,8 +1904,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 }
                 InputHandler.Instance.UpdateLaserPosition(rayPoint);
 
-                Vector3 look = rayPoint;
-                Vector3 rayPointOffset = look + cardLaserOffset;
+                Vector3 rayPointOffset = rayPoint + cardLaserOffset;
 
                 Vector3 originalPos = selectedCard[0].transform.position;
                 Quaternion originalRot = selectedCard[0].transform.rotation;
@@ -1938,9 +1937,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 // below the origin, 2 for waste cards, 1.5 otherwise.
                 lookDir.y = lookDir.y * heightFactor;
 
-                Quaternion lookDop = Quaternion.LookRotation(selectedCard[0].transform.forward, lookDir);
+                Quaternion lookRotation = Quaternion.LookRotation(selectedCard[0].transform.forward, lookDir);
                 selectedCard[0].transform.position = selectedCard[0].transform.position + lookDirPos;
-                selectedCard[0].transform.rotation = lookDop;
+                selectedCard[0].transform.rotation = lookRotation;
 
                 // The lead card's rotation change is applied to each follower's offset, so the
                 // dragged run keeps its shape as it turns.
@@ -1950,7 +1949,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                     Vector3 offset = selectedCard[i].transform.position - originalPos;
 
                     selectedCard[i].transform.position = selectedCard[0].transform.position + d_rot * offset;
-                    selectedCard[i].transform.rotation = lookDop;
+                    selectedCard[i].transform.rotation = lookRotation;
                 }
 
                 // This per-frame velocity is given to the quadratic move animation when the card
