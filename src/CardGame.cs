@@ -3373,10 +3373,10 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // Ray-sphere intersection: v points from the ray origin to the centre, and d is the
         // perpendicular distance from the centre to the ray line.
         Vector3 v = sphereCenter - ray.origin;
-        float dot = v.magnitude;
+        float centerDistance = v.magnitude;
 
         float angle = Vector3.Angle(ray.direction, v) * Mathf.Deg2Rad;
-        float d = Mathf.Sin(angle) * dot;
+        float d = Mathf.Sin(angle) * centerDistance;
 
         // If the ray passes farther from the centre than the radius, it never touches the sphere
         // and the caller has to cancel or refuse the drag.
@@ -3388,7 +3388,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // Projection along the ray plus the half-chord sqrt(r² - d²) gives the far crossing.
         // Example: origin 2 from the centre, straight on, radius 0.5: t = 2 + 0.5 = 2.5, so the
         // point lies behind the centre as seen from the ray origin.
-        float t = Mathf.Abs(Mathf.Cos(angle) * dot + Mathf.Sqrt(Mathf.Pow(radius, 2) - Mathf.Pow(d, 2)));
+        float t = Mathf.Abs(Mathf.Cos(angle) * centerDistance + Mathf.Sqrt(Mathf.Pow(radius, 2) - Mathf.Pow(d, 2)));
         rayPoint = ray.GetPoint(t);
 
         return true;
