@@ -2196,51 +2196,51 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 highlightedStack.RemoveHighlight();
             }
 
-            List<Card> allCards = null;
+            List<Card> bottomWasteCards = null;
             if (cgm.source == waste) {
                 // When the waste is full and the move came from it, the bottom waste card was
                 // pulled back in from the discard by RepopulateWasteOnMove, so it must go back to
                 // the discard first.
                 if (waste.CardCount() >= wasteSize) {
-                    Card bC = waste.GetBottomCard();
-                    allCards = new List<Card>();
-                    allCards.Add(bC);
+                    Card bottomCard = waste.GetBottomCard();
+                    bottomWasteCards = new List<Card>();
+                    bottomWasteCards.Add(bottomCard);
                 }
                 UndoCardFadeOut(waste.GetCards());
             }
 
-            List<Card> tCFlip = null;
+            List<Card> flipCards = null;
             if (cgm.cardFlip != null) {
-                tCFlip = new List<Card>();
-                tCFlip.Add(cgm.cardFlip);
+                flipCards = new List<Card>();
+                flipCards.Add(cgm.cardFlip);
             }
 
             UndoCardFadeOut(cgm.cards);
-            if (allCards != null) {
-                UndoCardFadeOut(allCards);
+            if (bottomWasteCards != null) {
+                UndoCardFadeOut(bottomWasteCards);
             }
 
-            if (tCFlip != null) {
-                tCFlip[0].KillFlip();
-                UndoCardFadeOut(tCFlip);
+            if (flipCards != null) {
+                flipCards[0].KillFlip();
+                UndoCardFadeOut(flipCards);
             }
 
             // Waits for the 0.5 s fade-out before the stacks are changed, so cards never visibly
             // jump.
             yield return new WaitForSeconds(.6f);
 
-            if (allCards != null) {
-                waste.RemoveCard(allCards[0]);
-                deck.DiscardCards(allCards);
-                allCards[0].AdjustAlpha(1);
+            if (bottomWasteCards != null) {
+                waste.RemoveCard(bottomWasteCards[0]);
+                deck.DiscardCards(bottomWasteCards);
+                bottomWasteCards[0].AdjustAlpha(1);
             }
 
-            if (tCFlip != null) {
-                tCFlip[0].UpdateFlip();
-                if (tCFlip[0].IsFaceUp()) {
-                    tCFlip[0].Flip();
+            if (flipCards != null) {
+                flipCards[0].UpdateFlip();
+                if (flipCards[0].IsFaceUp()) {
+                    flipCards[0].Flip();
                 }
-                UndoCardFadeIn(tCFlip);
+                UndoCardFadeIn(flipCards);
             }
 
             // Removing the first moved card from the target is expected to take the cards above it
@@ -2361,9 +2361,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         }
 
         // A face-down card under the moved run is recorded so undo can turn it back over.
-        Card bc = source.GetBehindCard(selectedCard[0]);
-        if (bc != null && !bc.IsFaceUp()) {
-            cgm.cardFlip = bc;
+        Card behindCard = source.GetBehindCard(selectedCard[0]);
+        if (behindCard != null && !behindCard.IsFaceUp()) {
+            cgm.cardFlip = behindCard;
         }
 
         source.RemoveCard(selectedCard[0]);
