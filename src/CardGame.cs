@@ -2615,8 +2615,8 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         bool foundTarget = false;
         if (!CheckTargets(highlightedCards)) {
-            List<Card> cardsGoing = highlightedCards;
-            List<Card> cardsComing = highlightedCards;
+            List<Card> largerCards = highlightedCards;
+            List<Card> smallerCards = highlightedCards;
 
             highlightedCards = null;
 
@@ -2625,24 +2625,24 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
             // with a target turns up. The loop ends when neither size changes.
             do {
                 completed = true;
-                int goingCounter = cardsGoing.Count;
-                int comingCounter = cardsComing.Count;
+                int oldLargerCount = largerCards.Count;
+                int oldSmallerCount = smallerCards.Count;
 
-                cardsGoing = highlightedStack.GetLargerStack(cardsGoing);
-                if (cardsGoing != null && cardsGoing.Count != goingCounter) {
+                largerCards = highlightedStack.GetLargerStack(largerCards);
+                if (largerCards != null && largerCards.Count != oldLargerCount) {
                     completed = false;
-                    if (CheckTargets(cardsGoing)) {
-                        highlightedCards = cardsGoing;
+                    if (CheckTargets(largerCards)) {
+                        highlightedCards = largerCards;
                         foundTarget = true;
                         break;
                     }
                 }
 
-                cardsComing = highlightedStack.GetSmallerStack(cardsComing);
-                if (cardsComing != null && cardsComing.Count != comingCounter) {
+                smallerCards = highlightedStack.GetSmallerStack(smallerCards);
+                if (smallerCards != null && smallerCards.Count != oldSmallerCount) {
                     completed = false;
-                    if (CheckTargets(cardsComing)) {
-                        highlightedCards = cardsComing;
+                    if (CheckTargets(smallerCards)) {
+                        highlightedCards = smallerCards;
                         foundTarget = true;
                         break;
                     }
