@@ -740,20 +740,20 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         // Klondike triangle: each pass deals one card to every pile still in the list, then drops
         // the first. Pile k ends with k+1 cards, which is 28 with 7 piles.
-        List<Pile> tempList = new List<Pile>(piles);
+        List<Pile> dealPiles = new List<Pile>(piles);
         if (gameType == GameType.Yukon) {
             // In Yukon the first pile is left out of the triangle and gets a single card later.
-            tempList.RemoveAt(0);
+            dealPiles.RemoveAt(0);
         }
-        while (tempList.Count > 0) {
-            foreach (Pile p in tempList) {
+        while (dealPiles.Count > 0) {
+            foreach (Pile p in dealPiles) {
                 Card c = deck.GetTopCard();
                 p.AddCard(c);
             }
             if (gameType == GameType.Klondike) {
-                    tempList[0].UpdateCardPositions();
+                    dealPiles[0].UpdateCardPositions();
             }
-            tempList.RemoveAt(0);
+            dealPiles.RemoveAt(0);
         }
 
         if (gameType == GameType.Klondike) {
