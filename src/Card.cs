@@ -416,8 +416,7 @@ public class Card : MonoBehaviour, IVisualMessageTarget
     {
         if(cardDriftVelocity == Vector3.zero)
         {
-            float a = 1.0f;
-            cardDriftVelocity = new Vector3(UnityEngine.Random.Range(-0.0015f * a, 0.0015f * a), 0.0f, UnityEngine.Random.Range(-0.003f * a, 0.003f * a));
+            cardDriftVelocity = new Vector3(UnityEngine.Random.Range(-0.0015f, 0.0015f), 0.0f, UnityEngine.Random.Range(-0.003f, 0.003f));
             cardDriftTime = UnityEngine.Random.Range(2.5f, 3.0f);
         }
         else
