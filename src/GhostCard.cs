@@ -70,16 +70,16 @@ public class GhostCard : MonoBehaviour {
 			cardMeshRenderer.material = ourMaterial;
 			ourMaterial.SetTextureScale("_MainTex", new Vector2(1f,1f));
 
-			int value2 = (int)value;
+			int index = (int)value;
 			// Same 5-column layout as above: values 0-4 get y 0, 5-9 get 0.666, 10 and up get
 			// 0.333.
-			float xr = value2 % 5f;
-			float y2 = 0;
-			if(value2 > 4){
-				y2 = (value2 < 10) ? 0.666f : 0.333f;
+			float uIndex = index % 5f;
+			float vIndex = 0;
+			if(index > 4){
+				vIndex = (index < 10) ? 0.666f : 0.333f;
 			}
-			float x2 = xr*0.2f;
-			Vector2 texOffset = new Vector2(x2,y2);
+			float xDelta = uIndex*0.2f;
+			Vector2 texOffset = new Vector2(xDelta,vIndex);
 
 			Mesh mesh = cardMeshFilter.mesh;
 			Vector2[] uvs = mesh.uv;
