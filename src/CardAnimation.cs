@@ -32,7 +32,7 @@ public class CardAnimation {
 		if (!isFinished) {
 			// Leader position before the step; other cards keep their offset from it so a dragged
 			// group moves rigidly.
-			Vector3 deltaPos = cards[0].transform.position;
+			Vector3 leadPosition = cards[0].transform.position;
 
 			// speed belongs to the current segment, so a 7x second leg finishes in a seventh of
 			// the time.
@@ -57,7 +57,7 @@ public class CardAnimation {
 				Quaternion rot =  segments [0].GetRotation (curPos);
 				
 				foreach (Card c in cards) {
-					c.transform.position = position + (c.transform.position-deltaPos);
+					c.transform.position = position + (c.transform.position-leadPosition);
 					c.transform.rotation = rot;
 				}
 			}
@@ -491,8 +491,7 @@ public class CardAnimation {
 		Vector3 perpendicular = (Vector3.Cross (dist, Vector3.up).normalized * dist.magnitude);
 		Vector3 midPoint = p1 + dist * 0.5f + perpendicular;
 		Vector3 end = midPoint - p1;
-		Vector3 niceTangent = p1 + end * 1f;
-		return niceTangent;
+		return p1 + end * 1f;
 	}
 
 	public bool IsFinished(){
