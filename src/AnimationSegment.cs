@@ -44,8 +44,8 @@ public class AnimationSegment{
 		return cPoint;
 	}
 
-	public void SetupLinear(Vector3 __startPoint, Quaternion _startRot, Vector3 _endPoint, Quaternion _endRot){
-		startPoint = __startPoint;
+	public void SetupLinear(Vector3 _startPoint, Quaternion _startRot, Vector3 _endPoint, Quaternion _endRot){
+		startPoint = _startPoint;
 		endPoint = _endPoint;
 		startRot = _startRot;
 		endRot = _endRot;
