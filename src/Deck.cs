@@ -158,19 +158,19 @@ public class Deck : MonoBehaviour, IDPADTarget, IVisualMessageTarget {
 			// Only the first character is read, so a ten must be written "t"; a digit maps to
 			// value index digit - 1, e.g. "2" gives index 1. Any other letter makes int.Parse
 			// throw.
-			string num = section.Trim().Substring(0, 1).ToLower();
-			if (num == "k")
+			string valueSymbol = section.Trim().Substring(0, 1).ToLower();
+			if (valueSymbol == "k")
 				deckValues.Add(Card.Value.King);
-			else if (num == "q")
+			else if (valueSymbol == "q")
 				deckValues.Add(Card.Value.Queen);
-			else if (num == "j")
+			else if (valueSymbol == "j")
 				deckValues.Add(Card.Value.Jack);
-			else if (num == "a")
+			else if (valueSymbol == "a")
 				deckValues.Add(Card.Value.Ace);
-			else if (num == "t")
+			else if (valueSymbol == "t")
 				deckValues.Add(Card.Value.Ten);
 			else
-				deckValues.Add((Card.Value)(int.Parse(num) - 1));
+				deckValues.Add((Card.Value)(int.Parse(valueSymbol) - 1));
 
 
 			// An unknown suit letter adds no suit while a value was still added, so the two lists
