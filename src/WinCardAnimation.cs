@@ -70,24 +70,24 @@ public class WinCardAnimation : MonoBehaviour {
 
 				// The renderer and mesh filter arrays are matched by index, so each child needs
 				// both.
-				Renderer[] renderer = piles[i].GetComponentsInChildren<Renderer>(true);
+				Renderer[] renderers = piles[i].GetComponentsInChildren<Renderer>(true);
 				
 				if (OculusModeController.IsDaydreamActive()){
 					// If we are in daydream mode, we will be using meshes instead of quads
-					MeshFilter[] meshFilter = piles[i].GetComponentsInChildren<MeshFilter>(true);
-					for (int m = 0; m < meshFilter.Length; m++){
+					MeshFilter[] meshFilters = piles[i].GetComponentsInChildren<MeshFilter>(true);
+					for (int m = 0; m < meshFilters.Length; m++){
 						if (m < stackCards.Count){
-							renderer[m].material = stackCards[m].cardMeshRenderer.material;
-							meshFilter[m].mesh.uv = stackCards[m].cardMeshFilter.mesh.uv;
+							renderers[m].material = stackCards[m].cardMeshRenderer.material;
+							meshFilters[m].mesh.uv = stackCards[m].cardMeshFilter.mesh.uv;
 						}
 						else
 						{
 							// If no card for this pile, hide it
-							meshFilter[m].gameObject.SetActive(false);
+							meshFilters[m].gameObject.SetActive(false);
 						}
 					}
 				}else {
-					for (int m = 0; m < renderer.Length; m++){
+					for (int m = 0; m < renderers.Length; m++){
 						if (m < stackCards.Count){
 							// Create new materials copied from the existing card materials
 							Material mat1 = new Material(stackCards[m].cardMeshRenderer.materials[0]);
@@ -101,12 +101,12 @@ public class WinCardAnimation : MonoBehaviour {
 							generatedMaterials.Add(mat1);
 							generatedMaterials.Add(mat2);
 
-							renderer[m].materials = new Material[2]{mat1, mat2};
+							renderers[m].materials = new Material[2]{mat1, mat2};
 						}
 						else 
 						{
 							// If no card for this pile, hide it
-							renderer[m].gameObject.SetActive(false);
+							renderers[m].gameObject.SetActive(false);
 						}
 					}
 				}
