@@ -114,9 +114,9 @@ public class Deck : MonoBehaviour, IDPADTarget, IVisualMessageTarget {
 		if (cards == null) {
 			cards = new List<Card>();
 			
-			for (int i = 0; i < 4; i++) {
+			for (int i = 0; i < (int)Card.Suit.Length; i++) {
 				Card.Suit suit = (Card.Suit)i;
-				for (int j = 0; j < 13; j++) {
+				for (int j = 0; j < (int)Card.Value.Length; j++) {
 					GameObject card = (GameObject)Instantiate(cardPrefab, transform.position, transform.rotation);
 					card.transform.parent = gameObject.transform;
 
@@ -201,11 +201,11 @@ public class Deck : MonoBehaviour, IDPADTarget, IVisualMessageTarget {
 		if (cards == null)
 		{
 			cards = new List<Card>();
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < (int)Card.Suit.Length; i++)
 			{
 				
 				Card.Suit suit = (Card.Suit)i;
-				for (int j = 0; j < 13; j++)
+				for (int j = 0; j < (int)Card.Value.Length; j++)
 				{
 					GameObject card = (GameObject)Instantiate(cardPrefab, transform.position, transform.rotation);
 					card.transform.parent = gameObject.transform;

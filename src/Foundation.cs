@@ -146,7 +146,7 @@ public class Foundation : CardStack, IVisualMessageTarget {
 	}
 
 	public bool IsComplete() {
-		if (cards.Count == 13) {
+		if (cards.Count == (int)Card.Value.Length) {
 			return true;
 		}
 		return false;
