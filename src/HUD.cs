@@ -80,7 +80,7 @@ public class HUD : MonoBehaviour
 		if(!stats.IsUnlocked())
 		{
 			// With 2 cards unlocked this gives "2/3".
-			string countString = stats.UnlockedCardCount().ToString() + "/" + 3.ToString();
+			string countString = stats.UnlockedCardCount().ToString() + "/" + TableStats.CardsToUnlock.ToString();
 			cardFeedback = string.Format(Localization.Get("UNLOCK_CARD_FOUND"), tableName, countString);
 		}
 		else

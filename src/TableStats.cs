@@ -8,7 +8,7 @@ using System.Globalization;
 public class TableStats
 {
     // Unlock cards a table needs before it counts as unlocked.
-    const int CardsToUnlock = 3;
+    public const int CardsToUnlock = 3;
 
     public int tableID;
     public int gamesStarted;
