@@ -609,8 +609,7 @@ public class Card : MonoBehaviour, IVisualMessageTarget
                 }
             }
             float xDelta = uIndex * 0.2f;
-            float yDelta = vIndex;
-            Vector2 delta = new Vector2(xDelta, yDelta);
+            Vector2 delta = new Vector2(xDelta, vIndex);
             Mesh mesh = cardMeshFilter.mesh;
             Vector2[] uvs = mesh.uv;
             // This assumes the mesh has at least 44 UVs; only those vertices are shifted onto the
