@@ -212,13 +212,13 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
     }
 
     void SpawnUI() {
-        GameObject ui = GameObject.Instantiate(uiPrefab);
-        ui.transform.parent = uiRoot;
-        ui.transform.localPosition = Vector3.zero;
-        ui.transform.localRotation = Quaternion.identity;
-        ui.transform.localScale = new Vector3(1, 1, 1);
-        ui.SetActive(false);
-        this.ui = ui.GetComponent<GameUI>();
+        GameObject uiObject = GameObject.Instantiate(uiPrefab);
+        uiObject.transform.parent = uiRoot;
+        uiObject.transform.localPosition = Vector3.zero;
+        uiObject.transform.localRotation = Quaternion.identity;
+        uiObject.transform.localScale = new Vector3(1, 1, 1);
+        uiObject.SetActive(false);
+        this.ui = uiObject.GetComponent<GameUI>();
         this.ui.cardGame = this;
     }
 
