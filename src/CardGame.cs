@@ -326,9 +326,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
             randomAnimationTimer -= Time.deltaTime;
             if (randomAnimationTimer <= 0) {
-                int Choice = UnityEngine.Random.Range(0, piles.Count);
-                if (piles[Choice] != null) {
-                    piles[Choice].PlayRandomAnimation();
+                int pileIndex = UnityEngine.Random.Range(0, piles.Count);
+                if (piles[pileIndex] != null) {
+                    piles[pileIndex].PlayRandomAnimation();
                 }
                 randomAnimationTimer = UnityEngine.Random.Range(8f, 12f);
             }
@@ -1347,9 +1347,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         InputHandler.Instance.UsingDPAD = true;
 
         UpdateCardLOD();
-        List<Card> cs = deck.GetCards();
+        List<Card> cards = deck.GetCards();
 
-        foreach (Card c in cs) {
+        foreach (Card c in cards) {
             c.ResetCardSize();
         }
 
