@@ -45,7 +45,7 @@ public class CardStack : MonoBehaviour, IDPADTarget {
 
 	}
 
-	public virtual void AddCard(List<Card> card) {
+	public virtual void AddCard(List<Card> cardsToAdd) {
 		
 	}
 
