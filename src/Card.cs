@@ -416,8 +416,7 @@ public class Card : MonoBehaviour, IVisualMessageTarget
     {
         if(cardDriftVelocity == Vector3.zero)
         {
-            float a = 1.0f;
-            cardDriftVelocity = new Vector3(UnityEngine.Random.Range(-0.0015f * a, 0.0015f * a), 0.0f, UnityEngine.Random.Range(-0.003f * a, 0.003f * a));
+            cardDriftVelocity = new Vector3(UnityEngine.Random.Range(-0.0015f, 0.0015f), 0.0f, UnityEngine.Random.Range(-0.003f, 0.003f));
             cardDriftTime = UnityEngine.Random.Range(2.5f, 3.0f);
         }
         else
@@ -610,8 +609,7 @@ public class Card : MonoBehaviour, IVisualMessageTarget
                 }
             }
             float xDelta = uIndex * 0.2f;
-            float yDelta = vIndex;
-            Vector2 delta = new Vector2(xDelta, yDelta);
+            Vector2 delta = new Vector2(xDelta, vIndex);
             Mesh mesh = cardMeshFilter.mesh;
             Vector2[] uvs = mesh.uv;
             // This assumes the mesh has at least 44 UVs; only those vertices are shifted onto the

@@ -212,13 +212,13 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
     }
 
     void SpawnUI() {
-        GameObject ui = GameObject.Instantiate(uiPrefab);
-        ui.transform.parent = uiRoot;
-        ui.transform.localPosition = Vector3.zero;
-        ui.transform.localRotation = Quaternion.identity;
-        ui.transform.localScale = new Vector3(1, 1, 1);
-        ui.SetActive(false);
-        this.ui = ui.GetComponent<GameUI>();
+        GameObject uiObject = GameObject.Instantiate(uiPrefab);
+        uiObject.transform.parent = uiRoot;
+        uiObject.transform.localPosition = Vector3.zero;
+        uiObject.transform.localRotation = Quaternion.identity;
+        uiObject.transform.localScale = new Vector3(1, 1, 1);
+        uiObject.SetActive(false);
+        this.ui = uiObject.GetComponent<GameUI>();
         this.ui.cardGame = this;
     }
 
@@ -326,9 +326,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
             randomAnimationTimer -= Time.deltaTime;
             if (randomAnimationTimer <= 0) {
-                int Choice = UnityEngine.Random.Range(0, piles.Count);
-                if (piles[Choice] != null) {
-                    piles[Choice].PlayRandomAnimation();
+                int pileIndex = UnityEngine.Random.Range(0, piles.Count);
+                if (piles[pileIndex] != null) {
+                    piles[pileIndex].PlayRandomAnimation();
                 }
                 randomAnimationTimer = UnityEngine.Random.Range(8f, 12f);
             }
@@ -740,20 +740,20 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         // Klondike triangle: each pass deals one card to every pile still in the list, then drops
         // the first. Pile k ends with k+1 cards, which is 28 with 7 piles.
-        List<Pile> tempList = new List<Pile>(piles);
+        List<Pile> dealPiles = new List<Pile>(piles);
         if (gameType == GameType.Yukon) {
             // In Yukon the first pile is left out of the triangle and gets a single card later.
-            tempList.RemoveAt(0);
+            dealPiles.RemoveAt(0);
         }
-        while (tempList.Count > 0) {
-            foreach (Pile p in tempList) {
+        while (dealPiles.Count > 0) {
+            foreach (Pile p in dealPiles) {
                 Card c = deck.GetTopCard();
                 p.AddCard(c);
             }
             if (gameType == GameType.Klondike) {
-                    tempList[0].UpdateCardPositions();
+                    dealPiles[0].UpdateCardPositions();
             }
-            tempList.RemoveAt(0);
+            dealPiles.RemoveAt(0);
         }
 
         if (gameType == GameType.Klondike) {
@@ -836,19 +836,19 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         // Spider here starts with foundations already filled: two aces of one colour and two kings
         // of the other. The rest of the deck is dealt round robin to the piles.
-        Card aceOfSpades = deck.GetCardByValue(Card.Value.Ace);
-        foundations[0].AddCard(aceOfSpades);
+        Card firstAce = deck.GetCardByValue(Card.Value.Ace);
+        foundations[0].AddCard(firstAce);
         foundations[0].UpdateCardPositions();
 
-        foundations[1].AddCard(deck.GetCardByValueColor(Card.Value.Ace, aceOfSpades.GetColor()));
+        foundations[1].AddCard(deck.GetCardByValueColor(Card.Value.Ace, firstAce.GetColor()));
         foundations[1].UpdateCardPositions();
 
-        Card.CardColor diamondAceColor = (aceOfSpades.GetColor() == Card.CardColor.Black) ? Card.CardColor.Red : Card.CardColor.Black;
+        Card.CardColor kingColor = (firstAce.GetColor() == Card.CardColor.Black) ? Card.CardColor.Red : Card.CardColor.Black;
 
-        foundations[2].AddCard(deck.GetCardByValueColor(Card.Value.King, diamondAceColor));
+        foundations[2].AddCard(deck.GetCardByValueColor(Card.Value.King, kingColor));
         foundations[2].UpdateCardPositions();
 
-        foundations[3].AddCard(deck.GetCardByValueColor(Card.Value.King, diamondAceColor));
+        foundations[3].AddCard(deck.GetCardByValueColor(Card.Value.King, kingColor));
         foundations[3].UpdateCardPositions();
 
         int pileIndex = 0;
@@ -1347,9 +1347,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         InputHandler.Instance.UsingDPAD = true;
 
         UpdateCardLOD();
-        List<Card> cs = deck.GetCards();
+        List<Card> cards = deck.GetCards();
 
-        foreach (Card c in cs) {
+        foreach (Card c in cards) {
             c.ResetCardSize();
         }
 
@@ -1562,7 +1562,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // starts its end animation, so the two do not fight.
         if (useStackAnimation < stackWinAnimations.Length) {
             List<Card> cards = deck.GetCards();
-            GameObject winAnimation = (GameObject.Instantiate(stackWinAnimations[useStackAnimation]) as GameObject);
+            GameObject winAnimation = GameObject.Instantiate(stackWinAnimations[useStackAnimation]);
 
             winAnimation.SetActive(false);
             winAnimation.transform.parent = gameObject.transform;
@@ -1904,8 +1904,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 }
                 InputHandler.Instance.UpdateLaserPosition(rayPoint);
 
-                Vector3 look = rayPoint;
-                Vector3 rayPointOffset = look + cardLaserOffset;
+                Vector3 rayPointOffset = rayPoint + cardLaserOffset;
 
                 Vector3 originalPos = selectedCard[0].transform.position;
                 Quaternion originalRot = selectedCard[0].transform.rotation;
@@ -1938,9 +1937,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 // below the origin, 2 for waste cards, 1.5 otherwise.
                 lookDir.y = lookDir.y * heightFactor;
 
-                Quaternion lookDop = Quaternion.LookRotation(selectedCard[0].transform.forward, lookDir);
+                Quaternion lookRotation = Quaternion.LookRotation(selectedCard[0].transform.forward, lookDir);
                 selectedCard[0].transform.position = selectedCard[0].transform.position + lookDirPos;
-                selectedCard[0].transform.rotation = lookDop;
+                selectedCard[0].transform.rotation = lookRotation;
 
                 // The lead card's rotation change is applied to each follower's offset, so the
                 // dragged run keeps its shape as it turns.
@@ -1950,7 +1949,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                     Vector3 offset = selectedCard[i].transform.position - originalPos;
 
                     selectedCard[i].transform.position = selectedCard[0].transform.position + d_rot * offset;
-                    selectedCard[i].transform.rotation = lookDop;
+                    selectedCard[i].transform.rotation = lookRotation;
                 }
 
                 // This per-frame velocity is given to the quadratic move animation when the card
@@ -2197,51 +2196,51 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 highlightedStack.RemoveHighlight();
             }
 
-            List<Card> allCards = null;
+            List<Card> bottomWasteCards = null;
             if (cgm.source == waste) {
                 // When the waste is full and the move came from it, the bottom waste card was
                 // pulled back in from the discard by RepopulateWasteOnMove, so it must go back to
                 // the discard first.
                 if (waste.CardCount() >= wasteSize) {
-                    Card bC = waste.GetBottomCard();
-                    allCards = new List<Card>();
-                    allCards.Add(bC);
+                    Card bottomCard = waste.GetBottomCard();
+                    bottomWasteCards = new List<Card>();
+                    bottomWasteCards.Add(bottomCard);
                 }
                 UndoCardFadeOut(waste.GetCards());
             }
 
-            List<Card> tCFlip = null;
+            List<Card> flipCards = null;
             if (cgm.cardFlip != null) {
-                tCFlip = new List<Card>();
-                tCFlip.Add(cgm.cardFlip);
+                flipCards = new List<Card>();
+                flipCards.Add(cgm.cardFlip);
             }
 
             UndoCardFadeOut(cgm.cards);
-            if (allCards != null) {
-                UndoCardFadeOut(allCards);
+            if (bottomWasteCards != null) {
+                UndoCardFadeOut(bottomWasteCards);
             }
 
-            if (tCFlip != null) {
-                tCFlip[0].KillFlip();
-                UndoCardFadeOut(tCFlip);
+            if (flipCards != null) {
+                flipCards[0].KillFlip();
+                UndoCardFadeOut(flipCards);
             }
 
             // Waits for the 0.5 s fade-out before the stacks are changed, so cards never visibly
             // jump.
             yield return new WaitForSeconds(.6f);
 
-            if (allCards != null) {
-                waste.RemoveCard(allCards[0]);
-                deck.DiscardCards(allCards);
-                allCards[0].AdjustAlpha(1);
+            if (bottomWasteCards != null) {
+                waste.RemoveCard(bottomWasteCards[0]);
+                deck.DiscardCards(bottomWasteCards);
+                bottomWasteCards[0].AdjustAlpha(1);
             }
 
-            if (tCFlip != null) {
-                tCFlip[0].UpdateFlip();
-                if (tCFlip[0].IsFaceUp()) {
-                    tCFlip[0].Flip();
+            if (flipCards != null) {
+                flipCards[0].UpdateFlip();
+                if (flipCards[0].IsFaceUp()) {
+                    flipCards[0].Flip();
                 }
-                UndoCardFadeIn(tCFlip);
+                UndoCardFadeIn(flipCards);
             }
 
             // Removing the first moved card from the target is expected to take the cards above it
@@ -2362,9 +2361,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         }
 
         // A face-down card under the moved run is recorded so undo can turn it back over.
-        Card bc = source.GetBehindCard(selectedCard[0]);
-        if (bc != null && !bc.IsFaceUp()) {
-            cgm.cardFlip = bc;
+        Card behindCard = source.GetBehindCard(selectedCard[0]);
+        if (behindCard != null && !behindCard.IsFaceUp()) {
+            cgm.cardFlip = behindCard;
         }
 
         source.RemoveCard(selectedCard[0]);
@@ -2616,8 +2615,8 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
         bool foundTarget = false;
         if (!CheckTargets(highlightedCards)) {
-            List<Card> cardsGoing = highlightedCards;
-            List<Card> cardsComing = highlightedCards;
+            List<Card> largerCards = highlightedCards;
+            List<Card> smallerCards = highlightedCards;
 
             highlightedCards = null;
 
@@ -2626,24 +2625,24 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
             // with a target turns up. The loop ends when neither size changes.
             do {
                 completed = true;
-                int goingCounter = cardsGoing.Count;
-                int comingCounter = cardsComing.Count;
+                int oldLargerCount = largerCards.Count;
+                int oldSmallerCount = smallerCards.Count;
 
-                cardsGoing = highlightedStack.GetLargerStack(cardsGoing);
-                if (cardsGoing != null && cardsGoing.Count != goingCounter) {
+                largerCards = highlightedStack.GetLargerStack(largerCards);
+                if (largerCards != null && largerCards.Count != oldLargerCount) {
                     completed = false;
-                    if (CheckTargets(cardsGoing)) {
-                        highlightedCards = cardsGoing;
+                    if (CheckTargets(largerCards)) {
+                        highlightedCards = largerCards;
                         foundTarget = true;
                         break;
                     }
                 }
 
-                cardsComing = highlightedStack.GetSmallerStack(cardsComing);
-                if (cardsComing != null && cardsComing.Count != comingCounter) {
+                smallerCards = highlightedStack.GetSmallerStack(smallerCards);
+                if (smallerCards != null && smallerCards.Count != oldSmallerCount) {
                     completed = false;
-                    if (CheckTargets(cardsComing)) {
-                        highlightedCards = cardsComing;
+                    if (CheckTargets(smallerCards)) {
+                        highlightedCards = smallerCards;
                         foundTarget = true;
                         break;
                     }
@@ -3063,23 +3062,23 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
             won = false;
 
             bool lost = false;
-            int maxFail = 0;
+            int stepCount = 0;
             int successCounter = 0;
-            int foolCounter = 0;
+            int drawsWithoutMove = 0;
             int forceUseExtraCardCounter = 0;
             // Random play: up to 2000 steps per try. A try is lost after 500 draws without a move,
             // after a second draw from a deck too short for a full waste, or when no cards remain
             // to draw.
-            while (!lost && !won && maxFail < 2000) {
-                maxFail++;
+            while (!lost && !won && stepCount < 2000) {
+                stepCount++;
 
                 PopulateValidMoves();
 
-                CardStack aaaCardStack = null;
+                CardStack setAsideWaste = null;
                 // The waste is set aside and used only when no other stack has a move, or with 40%
                 // odds, or when a short deck forces it.
                 if (stacksWithMove.Contains(waste)) {
-                    aaaCardStack = waste;
+                    setAsideWaste = waste;
                     stacksWithMove.Remove(waste);
                 }
 
@@ -3089,9 +3088,9 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                 }
                 if (stacksWithMove.Count > 0) {
                     selectedStack = stacksWithMove[UnityEngine.Random.Range(0, stacksWithMove.Count)];
-                } else if(aaaCardStack != null) {
+                } else if(setAsideWaste != null) {
                     if ((UnityEngine.Random.Range(0, 10) > 5) || forceUseExtraCardCounter > 0) {
-                        selectedStack = aaaCardStack;
+                        selectedStack = setAsideWaste;
                     }
                 }
                 if (selectedStack != null) {
@@ -3108,16 +3107,16 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
 
                     UpdateTargets();
                     if (targetStacks.Count > 0) {
-                        foolCounter = 0;
+                        drawsWithoutMove = 0;
                         forceUseExtraCardCounter = 0;
                         successCounter++;
 
-                        CardStack se = targetStacks[UnityEngine.Random.Range(0, targetStacks.Count)];
+                        CardStack targetStack = targetStacks[UnityEngine.Random.Range(0, targetStacks.Count)];
                         
                         // MoveToTarget is based on selected stacks. Its a
                         // overloaded mess
                         selectedCard[0].GetCardStack().RemoveCard(selectedCard[0]);
-                        se.AddCard(selectedCard);
+                        targetStack.AddCard(selectedCard);
                     } else {
                         Debug.Log(":( " + highlightedStack.gameObject.name);
                     }
@@ -3135,8 +3134,8 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
                                 }
                                 waste.AddCard(deck.GetTopCard());
                             }
-                            foolCounter++;
-                            if (foolCounter > 500 || forceUseExtraCardCounter > 1) {
+                            drawsWithoutMove++;
+                            if (drawsWithoutMove > 500 || forceUseExtraCardCounter > 1) {
                                 lost = true;
                             }
                         } else {
@@ -3374,10 +3373,10 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // Ray-sphere intersection: v points from the ray origin to the centre, and d is the
         // perpendicular distance from the centre to the ray line.
         Vector3 v = sphereCenter - ray.origin;
-        float dot = v.magnitude;
+        float centerDistance = v.magnitude;
 
         float angle = Vector3.Angle(ray.direction, v) * Mathf.Deg2Rad;
-        float d = Mathf.Sin(angle) * dot;
+        float d = Mathf.Sin(angle) * centerDistance;
 
         // If the ray passes farther from the centre than the radius, it never touches the sphere
         // and the caller has to cancel or refuse the drag.
@@ -3389,7 +3388,7 @@ public class CardGame : MonoBehaviour, ISeatMessageTarget {
         // Projection along the ray plus the half-chord sqrt(r² - d²) gives the far crossing.
         // Example: origin 2 from the centre, straight on, radius 0.5: t = 2 + 0.5 = 2.5, so the
         // point lies behind the centre as seen from the ray origin.
-        float t = Mathf.Abs(Mathf.Cos(angle) * dot + Mathf.Sqrt(Mathf.Pow(radius, 2) - Mathf.Pow(d, 2)));
+        float t = Mathf.Abs(Mathf.Cos(angle) * centerDistance + Mathf.Sqrt(Mathf.Pow(radius, 2) - Mathf.Pow(d, 2)));
         rayPoint = ray.GetPoint(t);
 
         return true;

@@ -31,7 +31,7 @@ public class Cell : CardStack, IVisualMessageTarget {
 		indicator.SetActive(false);
 		if (PileIndicator == null)
 			PileIndicator = Resources.Load(PileIndicatorName) as GameObject;
-		indicator = (GameObject) GameObject.Instantiate(PileIndicator);
+		indicator = GameObject.Instantiate(PileIndicator);
 		indicator.transform.parent = this.gameObject.transform;
 		indicator.transform.localPosition = new Vector3(0,-0.01f,0);
 		indicator.transform.localRotation = Quaternion.Euler(90,0,0);
@@ -106,10 +106,10 @@ public class Cell : CardStack, IVisualMessageTarget {
 	/// Only the top card can be moved out of a cell; empty returns null.
 	/// </summary>
 	public override List<Card> GetLargestStack() {
-		Card topStack = GetTopCard();
-		if (topStack != null) {
+		Card topCard = GetTopCard();
+		if (topCard != null) {
 			List<Card> retval = new List<Card>();
-			retval.Add(topStack);
+			retval.Add(topCard);
 
 			return retval;
 		}
